@@ -1,0 +1,86 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Writes a sine tone into the first two channels of the audio buffer, with optional binaural
+/// offset and isochronic pulsing.
+/// </summary>
+public class Sinus : MonoBehaviour
+{
+    public bool useBinaureals = true;
+
+    public bool useIsochronics;
+
+    public double BaseFrequency = 440.0;
+
+    public double BinauralFrequency = 20.0;
+
+    public double gain = 0.05;
+
+    private double sampling_frequency = 48000.0;
+
+    private double incrementIso;
+
+    private double phaseIso;
+
+    private double incrementLeft;
+
+    private double phaseLeft;
+
+    private double incrementRight;
+
+    private double phaseRight;
+
+    public float Intensity = 1f;
+
+    private void OnAudioFilterRead(float[] data, int channels)
+    {
+        double num = BaseFrequency;
+        double num2 = BaseFrequency;
+        if (useBinaureals)
+        {
+            // The two ears are split evenly around the base tone; 440 with 20 gives 430 left and
+            // 450 right, and the 20 Hz difference is the beat.
+            num = BaseFrequency - BinauralFrequency / 2.0;
+            num2 = BaseFrequency + BinauralFrequency / 2.0;
+        }
+        double num3 = gain * (double)Intensity;
+        // Gain times Intensity is capped at 1 so the samples stay within the -1..1 float audio
+        // range.
+        if (num3 > 1.0)
+        {
+            num3 = 1.0;
+        }
+        double num4 = num3;
+        // This is the phase step per sample, 2π·f/fs; at 440 Hz and 48000 it is about 0.0576
+        // radians.
+        incrementLeft = num * 2.0 * Math.PI / sampling_frequency;
+        incrementRight = num2 * 2.0 * Math.PI / sampling_frequency;
+        incrementIso = BinauralFrequency * 2.0 * (double)(float)Math.PI / sampling_frequency;
+        for (int i = 0; i < data.Length; i += channels)
+        {
+            phaseLeft += incrementLeft;
+            phaseRight += incrementRight;
+            phaseIso += incrementIso;
+            if (useIsochronics)
+            {
+                // Isochronic mode multiplies the amplitude by a sine at BinauralFrequency, so the
+                // volume pulses at that rate.
+                num4 = num3 * Math.Sin(phaseIso);
+            }
+            data[i] = (float)(num4 * Math.Sin(phaseLeft));
+            // Every sample frame writes to index i+1, so the buffer must have at least two
+            // channels.
+            data[i + 1] = (float)(num4 * Math.Sin(phaseRight));
+            // Resetting the phase keeps the double from growing without end.
+            if (phaseLeft > Math.PI * 2.0)
+            {
+                phaseLeft = 0.0;
+            }
+            if (phaseRight > Math.PI * 2.0)
+            {
+                phaseRight = 0.0;
+            }
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+
+/// <summary>
+/// Follows the main camera's local x and z but keeps this object's own height, with its starting
+/// offset added.
+/// </summary>
+public class SyncPositionWithMainCam : MonoBehaviour
+{
+    private Vector3 offsetPos;
+
+    [SerializeField]
+    private Camera MainCam;
+
+    private void Start()
+    {
+        if (MainCam == null)
+        {
+            MainCam = Camera.main;
+        }
+        offsetPos = base.transform.localPosition;
+    }
+
+    private void Update()
+    {
+        Vector3 localPosition = offsetPos;
+        if (!(MainCam == null))
+        {
+            Vector3 localPosition2 = MainCam.transform.localPosition;
+            localPosition.x = offsetPos.x + localPosition2.x;
+            localPosition.z = offsetPos.z + localPosition2.z;
+            base.transform.localPosition = localPosition;
+        }
+    }
+}

@@ -1,0 +1,63 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace TorradorSessionMaker
+{
+    /// <summary>
+    /// Two-way link between the name, description and looping widgets and CommonInfoViewModel.
+    /// </summary>
+    public class CommonInfoViewFlat : MonoBehaviour, ICommonInfoView
+    {
+        [SerializeField] private InputField InputName;
+        [SerializeField] private InputField InputDescription;
+        [SerializeField] private Toggle ToggleLooping;
+
+        private CommonInfoViewModel commonInfoViewModel;
+
+        private void Start()
+        {
+            commonInfoViewModel = new CommonInfoViewModel();
+            // Init runs before the listeners are added, so values the view model pushes in during
+            // Init do not echo back to it.
+            commonInfoViewModel.Init(this);
+
+            // Any later programmatic set of these fields fires the listeners too, which sends the
+            // value back to the view model.
+            InputName.onValueChanged.AddListener(a => { OnNameInputChange(); });
+
+            InputDescription.onValueChanged.AddListener(a => { OnDescriptionInputChange(); });
+
+            ToggleLooping.onValueChanged.AddListener(a => { OnLoopToggleChange(); });
+        }
+
+        public void SetDescription(string value)
+        {
+            InputDescription.text = value;
+        }
+
+        public void SetName(string value)
+        {
+            InputName.text = value;
+        }
+
+        public void SetIsLooping(bool value)
+        {
+            ToggleLooping.isOn = value;
+        }
+
+        private void OnLoopToggleChange()
+        {
+            commonInfoViewModel.SetIsLooping(ToggleLooping.isOn);
+        }
+
+        private void OnDescriptionInputChange()
+        {
+            commonInfoViewModel.SetDexcription(InputDescription.text);
+        }
+
+        private void OnNameInputChange()
+        {
+            commonInfoViewModel.SetName(InputName.text);
+        }
+    }
+}
