@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Newtonsoft.Json.Utilities;
-using Session;
+using static Session;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,6 @@
 using TorradorSessionMaker;
 using OldSessionmaker;
-using Session;
+using static Session;
 using UnityEngine;
 
 /// <summary>

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
-using Assets.Scripts;
 using RuntimeAudioClipLoader;
 using UnityEngine;
 

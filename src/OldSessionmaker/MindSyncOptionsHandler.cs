@@ -1,4 +1,4 @@
-using Session;
+using static Session;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

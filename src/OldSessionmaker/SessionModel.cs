@@ -1,11 +1,11 @@
 using TorradorSessionmaker;
-using Session;
+using static Session;
 using UnityEngine;
 
 namespace OldSessionmaker
 {
     /// <summary>
-    /// The editable session state that is converted to and from Session.Session data.
+    /// The editable session state that is converted to and from Session data.
     /// </summary>
     public class SessionModel
     {
@@ -123,9 +123,9 @@ namespace OldSessionmaker
             set { imageSubliminalsSettings = value; }
         }
 
-        public Session.Session CreateSessionData()
+        public Session CreateSessionData()
         {
-            Session.Session session = new Session.Session();
+            Session session = new Session();
             session.Name = title;
             session.Description = description;
             session.audiofile = new AudioFile();
@@ -151,7 +151,7 @@ namespace OldSessionmaker
             return session;
         }
 
-        public void LoadSessionFromData(Session.Session data)
+        public void LoadSessionFromData(Session data)
         {
             this.title = data.Name;
             this.description = data.Description;

@@ -1,5 +1,5 @@
 using TorradorSessionmaker;
-using Session;
+using static Session;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,4 @@
-using Session;
+using static Session;
 using TMPro;
 using UIWidgets;
 using UnityEngine;

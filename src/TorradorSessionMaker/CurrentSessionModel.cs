@@ -254,6 +254,12 @@ namespace TorradorSessionMaker {
             _currentSessionPath = filePath;
         }
 
+        public static void SaveSessionCopy(String filePath)
+        {
+            WriteIconDataToSession();
+            SessionFileHandler.SaveSessionFile(_currentSession, filePath);
+        }
+
         private static void WriteIconDataToSession() {
             if(SessionIcon == null) {
                 _currentSession.ContainsIconPng = false;

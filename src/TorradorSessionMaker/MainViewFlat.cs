@@ -14,6 +14,8 @@ namespace TorradorSessionMaker {
         [SerializeField] GameObject SummaryRoot;
         [SerializeField] GameObject featuresRoot;
         [SerializeField] TorradorSessionmaker.FeaturesTabManager featuresTabManager;
+        [SerializeField] Text transmissionStatusText;
+        [SerializeField] OldSessionmaker.TORRADORServer torradorServer;
         private MainViewModel mainViewModel;
 
         private void Start() {
@@ -40,6 +42,14 @@ namespace TorradorSessionMaker {
             mainViewModel.OnButtonSaveAs();
         }
 
+        /// <summary>
+        /// Offers the session to a player on the local network through the transfer server.
+        /// </summary>
+        public void OnButtonTransfer() {
+            mainViewModel.OnButtonTransfer(torradorServer.fileTransferServer.ServedFolder + "/TransmittableSession.torrador");
+            torradorServer.SearchForClient(this);
+        }
+
         // Main view interface functions
         public void UpdateTitle(string title) {
             titleText.text = title;
@@ -51,6 +61,14 @@ namespace TorradorSessionMaker {
             // passed.
             featuresRoot.SetActive(true);
             featuresTabManager.SetTab(FeaturesTabManager.FeatureTab.GENERAL);
+        }
+
+        public void UpdateTransmissionStatus(string status) {
+            transmissionStatusText.text = status;
+        }
+
+        public void SetTransmissionDone() {
+            torradorServer.ShutDown();
         }
 
         /// <summary>

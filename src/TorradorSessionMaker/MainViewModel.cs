@@ -63,6 +63,13 @@ namespace TorradorSessionMaker {
             mainView.SaveSessionSelection();
         }
 
+        /// <summary>
+        /// Writes a copy for the transfer; the session keeps its own path and unsaved state.
+        /// </summary>
+        public void OnButtonTransfer(string transferFilePath) {
+            CurrentSessionModel.SaveSessionCopy(transferFilePath);
+        }
+
         public void LoadSessionAtPath(string filePath) {
             CurrentSessionModel.LoadSessionFile(filePath);
         }

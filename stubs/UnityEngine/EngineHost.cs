@@ -1,0 +1,132 @@
+// Stand-in for the Unity engine: the host's side (settings, scenes, frames, input, devices, dialog answers).
+using System;
+using System.Collections.Generic;
+using UnityEngine.SceneManagement;
+using UnityEngine.XR;
+
+namespace UnityEngine
+{
+    /// <summary>What the program that runs the scripts does in Unity's place.</summary>
+    public static class EngineHost
+    {
+        internal static readonly Queue<string[]> dialogAnswers = new Queue<string[]>();
+
+        /// <summary>A fresh engine: no objects, scenes, tweens, input or devices; prefs read from the given folder.</summary>
+        public static void Reset(string persistentDataPath = null, string dataPath = null)
+        {
+            Engine.Reset();
+            DG.Tweening.DOTween.Clear();
+            SceneManager.ClearHandlers();
+            Input.Clear();
+            InputTracking.Clear();
+            XRSettings.enabled = XRSettings.isDeviceActive = XRDevice.isPresent = false;
+            XRSettings.loadedDeviceName = XRDevice.model = "";
+            XRSettings.supportedDevices = new string[0];
+            XRSettings.eyeTextureResolutionScale = XRSettings.renderViewportScale = 1f;
+            XRDevice.refreshRate = 0;
+            Time.time = 0;
+            Time.frameCount = 0;
+            Application.persistentDataPath = persistentDataPath;
+            if (dataPath != null) Application.dataPath = dataPath;
+            Application.targetFrameRate = -1;
+            PlayerPrefs.Forget();
+            dialogAnswers.Clear();
+            Engine.sceneBuilders.Clear();
+        }
+
+        public static void Configure(string productName, string version, string companyName)
+        {
+            Application.productName = productName;
+            Application.version = version;
+            Application.companyName = companyName;
+        }
+
+        public static void RegisterScene(string name, Action build) => Engine.sceneBuilders[name] = build;
+
+        /// <summary>Makes a root object an asset, as a prefab is: in no scene, found by nothing, sent no messages.</summary>
+        public static T Prefab<T>(T obj) where T : Object
+        {
+            var go = obj as GameObject ?? (obj as Component).gameObject;
+            Engine.MoveToScene(go, Engine.assetScene);
+            return obj;
+        }
+
+        /// <summary>An object by its path from a scene root, active or not.</summary>
+        public static GameObject FindAny(string path)
+        {
+            var parts = path.Trim('/').Split('/', 2);
+            foreach (var root in Engine.LiveObjects())
+            {
+                if (root.transform.parentTransform != null || root.name != parts[0]) continue;
+                if (parts.Length == 1) return root;
+                var t = root.transform.Find(parts[1]);
+                if (t != null) return t.gameObject;
+            }
+            return null;
+        }
+
+        public static void Step(float dt = 1f / 60f) => Engine.Step(dt);
+
+        public static void Run(float seconds, float dt = 1f / 60f)
+        {
+            for (float t = 0; t < seconds - dt / 2 && !QuitRequested; t += dt) Engine.Step(dt);
+        }
+
+        public static bool QuitRequested => Engine.quitRequested;
+
+        public static void KeyDown(KeyCode key) { Input.held.Add(key); Input.down.Add(key); }
+        public static void KeyUp(KeyCode key) { Input.held.Remove(key); Input.up.Add(key); }
+        public static void SetAxis(string name, float value) => Input.axes[name] = value;
+        public static void SetMousePosition(Vector3 position) => Input.mousePosition = position;
+
+        /// <summary>Every buffer the audio pass fills, with the behaviour that filled it.</summary>
+        public static Action<MonoBehaviour, float[]> AudioSink { set => Engine.audioSink = value; }
+
+        /// <summary>The next native file dialog answers with these paths; none means canceled.</summary>
+        public static void AnswerFileDialog(params string[] paths) => dialogAnswers.Enqueue(paths);
+
+        internal static string[] NextDialogAnswer() => dialogAnswers.Count > 0 ? dialogAnswers.Dequeue() : new string[0];
+
+        /// <summary>A headset: XR enabled with that device loaded.</summary>
+        public static void SetHeadset(string deviceName, string model, float refreshRate)
+        {
+            XRSettings.supportedDevices = new[] { deviceName };
+            XRSettings.loadedDeviceName = deviceName;
+            XRSettings.enabled = XRSettings.isDeviceActive = XRDevice.isPresent = true;
+            XRDevice.model = model;
+            XRDevice.refreshRate = refreshRate;
+        }
+
+        /// <summary>Sets a tracked node's state; a new node raises nodeAdded, a change of tracking raises trackingAcquired or trackingLost.</summary>
+        public static void SetNode(XRNode node, bool tracked, Vector3 position, Quaternion rotation)
+        {
+            var state = new XRNodeState { nodeType = node, tracked = tracked, position = position, rotation = rotation };
+            int i = InputTracking.states.FindIndex(s => s.nodeType == node);
+            if (i < 0)
+            {
+                InputTracking.states.Add(state);
+                InputTracking.Raise("added", state);
+                return;
+            }
+            bool wasTracked = InputTracking.states[i].tracked;
+            InputTracking.states[i] = state;
+            if (wasTracked != tracked) InputTracking.Raise(tracked ? "acquired" : "lost", state);
+        }
+
+        public static void RemoveNode(XRNode node)
+        {
+            int i = InputTracking.states.FindIndex(s => s.nodeType == node);
+            if (i < 0) return;
+            var state = InputTracking.states[i];
+            InputTracking.states.RemoveAt(i);
+            InputTracking.Raise("removed", state);
+        }
+
+        public static void SetScreen(int width, int height, int refreshRate)
+        {
+            Screen.width = width;
+            Screen.height = height;
+            Screen.currentResolution = new Resolution { width = width, height = height, refreshRate = refreshRate };
+        }
+    }
+}

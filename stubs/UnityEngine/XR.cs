@@ -1,0 +1,95 @@
+// Stand-in for the Unity engine: UnityEngine.XR, reporting no headset unless the host sets one.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.XR
+{
+    public enum XRNode { LeftEye, RightEye, CenterEye, Head, LeftHand, RightHand, GameController, TrackingReference, HardwareTracker }
+    public enum TrackingSpaceType { Stationary, RoomScale }
+
+    public struct XRNodeState
+    {
+        public XRNode nodeType { get; set; }
+        public bool tracked { get; set; }
+        public Vector3 position { internal get; set; }
+        public Quaternion rotation { internal get; set; }
+        public bool TryGetPosition(out Vector3 p) { p = position; return tracked; }
+        public bool TryGetRotation(out Quaternion r) { r = rotation; return tracked; }
+    }
+
+    public static class XRSettings
+    {
+        public static bool enabled { get; set; }
+        public static string loadedDeviceName { get; internal set; } = "";
+        public static string[] supportedDevices { get; internal set; } = new string[0];
+        public static bool isDeviceActive { get; internal set; }
+        public static float eyeTextureResolutionScale { get; set; } = 1f;
+        public static float renderViewportScale { get; set; } = 1f;
+
+        /// <summary>Takes effect at the end of the frame; only a device in supportedDevices loads.</summary>
+        public static void LoadDeviceByName(string deviceName)
+        {
+            if (Array.IndexOf(supportedDevices, deviceName) >= 0) loadedDeviceName = deviceName;
+        }
+    }
+
+    public static class XRDevice
+    {
+        public static bool isPresent { get; internal set; }
+        public static string model { get; internal set; } = "";
+        public static float refreshRate { get; internal set; }
+        internal static TrackingSpaceType trackingSpace;
+        public static TrackingSpaceType GetTrackingSpaceType() => trackingSpace;
+    }
+
+    public static class InputTracking
+    {
+        internal static readonly List<XRNodeState> states = new List<XRNodeState>();
+        public static event Action<XRNodeState> nodeAdded, nodeRemoved, trackingAcquired, trackingLost;
+
+        public static void GetNodeStates(List<XRNodeState> nodeStates)
+        {
+            nodeStates.Clear();
+            nodeStates.AddRange(states);
+        }
+
+        internal static void Raise(string which, XRNodeState state)
+        {
+            var e = which == "added" ? nodeAdded : which == "removed" ? nodeRemoved : which == "acquired" ? trackingAcquired : trackingLost;
+            if (e != null) Engine.Invoke(() => e(state));
+        }
+
+        internal static void Clear()
+        {
+            states.Clear();
+            nodeAdded = nodeRemoved = trackingAcquired = trackingLost = null;
+        }
+    }
+}
+
+namespace UnityEngine.Analytics
+{
+    public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled }
+
+    /// <summary>Analytics writes each event to the log.</summary>
+    public static class Analytics
+    {
+        public static bool enabled { get; set; }
+
+        public static AnalyticsResult CustomEvent(string customEventName) => CustomEvent(customEventName, null);
+
+        public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
+        {
+            var parts = new List<string>();
+            if (eventData != null) foreach (var kv in eventData) parts.Add(kv.Key + "=" + kv.Value);
+            Debug.Log("Analytics event " + customEventName + (parts.Count > 0 ? " {" + string.Join(", ", parts) + "}" : ""));
+            return AnalyticsResult.Ok;
+        }
+    }
+}
+
+namespace UnityEngine.Scripting
+{
+    [AttributeUsage(AttributeTargets.All)]
+    public sealed class PreserveAttribute : Attribute { }
+}

@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class PlayerStartTests
+{
+    [Fact]
+    public void SplashFadesInAndOutThenTheHubLoads()
+    {
+        using var h = new Harness();
+        PlayerScenes.Start();
+        var alphas = new List<float>();
+        for (int i = 0; i < 60 * 6; i++)
+        {
+            EngineHost.Step();
+            var splash = h.Find("SplashCanvas");
+            if (splash != null) alphas.Add(splash.GetComponent<CanvasGroup>().alpha);
+        }
+        Assert.Contains(alphas, a => a > 0.99f);
+        Assert.True(alphas[alphas.Count - 1] < 0.01f);
+        Assert.True(SceneManager.GetSceneByName("hub").isLoaded);
+        Assert.False(SceneManager.GetSceneByName("splash").isLoaded);
+        Assert.Contains("AppStart", h.Log.ToString());
+    }
+}
