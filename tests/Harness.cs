@@ -15,9 +15,16 @@ public sealed class Harness : IDisposable
     public readonly StringWriter Log = new StringWriter();
     public readonly HostCommands Commands;
     private readonly TextWriter console = Console.Out;
+    private readonly string home = Environment.GetEnvironmentVariable("HOME");
+
+    /// <summary>HOME is a temporary folder with Documents and Desktop, where the programs look for files.</summary>
+    public string Home => Path.Combine(DataPath, "home");
 
     public Harness()
     {
+        Directory.CreateDirectory(Path.Combine(Home, "Documents"));
+        Directory.CreateDirectory(Path.Combine(Home, "Desktop"));
+        Environment.SetEnvironmentVariable("HOME", Home);
         EngineHost.Reset(DataPath, AppContext.BaseDirectory);
         EngineHost.Configure("Torrador", "1.0", "Torrador");
         Console.SetOut(Log);
@@ -37,6 +44,7 @@ public sealed class Harness : IDisposable
     public void Dispose()
     {
         Console.SetOut(console);
+        Environment.SetEnvironmentVariable("HOME", home);
         try { Directory.Delete(DataPath, true); } catch (IOException) { }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -9,6 +10,7 @@ public class PlayerStartTests
     public void SplashFadesInAndOutThenTheHubLoads()
     {
         using var h = new Harness();
+        GeneralTracker.trackedStart = false;
         PlayerScenes.Start();
         var alphas = new List<float>();
         for (int i = 0; i < 60 * 6; i++)
@@ -21,6 +23,10 @@ public class PlayerStartTests
         Assert.True(alphas[alphas.Count - 1] < 0.01f);
         Assert.True(SceneManager.GetSceneByName("hub").isLoaded);
         Assert.False(SceneManager.GetSceneByName("splash").isLoaded);
-        Assert.Contains("AppStart", h.Log.ToString());
+        TorradorSceneManager.GetInstance().TransitionTo("hub");
+        h.Run("wait 2");
+        Assert.Single(Object.FindObjectsOfType<GeneralManager>());
+        Assert.Single(h.Log.ToString().Split("AppStart").Skip(1));
+        Assert.Equal(-1, Screen.sleepTimeout);
     }
 }

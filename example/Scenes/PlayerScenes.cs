@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// The player's scenes as the engine would load them: "main" (persistent), "splash", "hub",
 /// "SessionPlayer" and the built-in scene.
 /// </summary>
-public static class PlayerScenes
+public static partial class PlayerScenes
 {
     public static void Register()
     {
@@ -76,9 +76,5 @@ public static class PlayerScenes
         group.alpha = 0;
         Build.Ui("Logo", canvas.transform).AddComponent<Text>().text = "Torrador";
         Build.Go("Splash").AddComponent<Splashscreen>().Set("OverallCanvasGroup", group);
-    }
-
-    private static void Hub()
-    {
     }
 }

@@ -1,0 +1,227 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class HubTests
+{
+    /// <summary>The player started and waited until the hub shows; the warning pref off unless asked for.</summary>
+    private static Harness AtHub(bool warning = false, bool headset = false)
+    {
+        var h = new Harness();
+        if (headset) EngineHost.SetHeadset("OpenVR", "Vive MV", 90);
+        if (!warning) PlayerPrefs.SetInt(SettingsUiManager.startWithWarningPrefString, 0);
+        PlayerScenes.Start();
+        h.Run("wait 4");
+        return h;
+    }
+
+    private static string Imported(Harness h, string name, System.Action<Session_1_1> edit, int pictures = 0, float audio = 0)
+    {
+        string file = Sessions.Make(Path.Combine(h.DataPath, "made"), name, edit, pictures, audio);
+        Assert.True(TorradorFileHandler.UnzipTemporaryFile(file));
+        return file;
+    }
+
+    private static GameObject Item(Harness h, string title) =>
+        h.Find("Hub/LibraryMenuRoot/List/Content").GetComponentsInChildren<TextMeshProUGUI>().Single(t => t.text == title).transform.parent.gameObject;
+
+    private static string[] Listed(Harness h) =>
+        h.Find("Hub/LibraryMenuRoot/List/Content").GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text).ToArray();
+
+    [Fact]
+    public void HealthWarningFirstWithDelayedOkThenMainMenuAndBackVariantLater()
+    {
+        using var h = AtHub(warning: true);
+        Assert.True(h.Find("Hub/HealthInfoMenuRoot").activeSelf);
+        Assert.False(h.Find("Hub/MainMenuRoot").activeSelf);
+        var ok = h.Find<VrUGuiButton>("Hub/HealthInfoMenuRoot/HealthInfo/OK");
+        Assert.True(ok.IsDisabled);
+        h.Run("click Hub/HealthInfoMenuRoot/HealthInfo/OK");
+        Assert.True(h.Find("Hub/HealthInfoMenuRoot").activeSelf);
+        h.Run("wait 5", "click Hub/HealthInfoMenuRoot/HealthInfo/OK");
+        Assert.True(h.Find("Hub/MainMenuRoot").activeSelf);
+
+        TorradorSceneManager.GetInstance().TransitionTo("hub");
+        h.Run("wait 2");
+        Assert.True(h.Find("Hub/MainMenuRoot").activeSelf);
+        Assert.Single(Object.FindObjectsOfType<GeneralManager>());
+        h.Run("click Hub/MainMenuRoot/Settings", "click Hub/SettingsMenuRoot/Settings/HealthInfo", "wait 0.1");
+        Assert.True(h.Find("Hub/HealthInfoMenuRoot/HealthInfo/Back").activeSelf);
+        Assert.False(h.Find("Hub/HealthInfoMenuRoot/HealthInfo/OK").activeSelf);
+    }
+
+    [Fact]
+    public void LibraryListsBuiltInAndImportedSessionsWithIconsAndMovesLegacyFolder()
+    {
+        using var h = AtHub();
+        Imported(h, "Calm", s => { s.ContainsIconPng = true; s.IconData = Sessions.Png(8, 4); });
+        string legacy = Application.persistentDataPath + "/v1Sessions";
+        Directory.CreateDirectory(legacy);
+        File.Move(Application.persistentDataPath + "/.v1Sessions/Calm.mmmcore", legacy + "/Calm.mmmcore");
+        Directory.Move(Application.persistentDataPath + "/.v1Sessions/Calm", legacy + "/Calm");
+        Directory.Delete(Application.persistentDataPath + "/.v1Sessions");
+        h.Run("click Hub/MainMenuRoot/Library", "wait 1");
+        Assert.False(Directory.Exists(legacy));
+        Assert.Equal(new[] { "Breathe and Relax", "Calm" }, Listed(h));
+        Assert.Equal(8, Item(h, "Calm").transform.Find("Image").GetComponent<Image>().sprite.texture.width);
+        Assert.False(h.Find("Hub/LibraryMenuRoot/List/Spinner").activeSelf);
+    }
+
+    [Fact]
+    public void DetailsShowTextsLengthFeaturesAndOverridesReachGeneralManager()
+    {
+        using var h = AtHub();
+        Imported(h, "Deep", s =>
+        {
+            s.Description = "Going deeper";
+            s.textScript = "0|2|hello";
+            s.mindSyncSettings.UseBinauralBeats = true;
+            s.textSubliminals.Subliminals = "relax";
+        }, pictures: 1);
+        Imported(h, "Timed", s => { s.mindSyncSettings.CustomLength = 90; });
+        h.Run("click Hub/MainMenuRoot/Library", "wait 1", "click Hub/LibraryMenuRoot/List/Content/SessionItem(Clone)");
+        Assert.Equal("Breathe and Relax", h.Find<TextMeshProUGUI>("Hub/SessionInfo/Title").text);
+        Assert.False(h.Find("Hub/SessionInfo/Delete").activeSelf);
+        HostCommands.Click(Item(h, "Deep"));
+        Assert.Equal("Going deeper", h.Find<TextMeshProUGUI>("Hub/SessionInfo/Description").text);
+        Assert.Equal("Unknown, play once to determine", h.Find<TextMeshProUGUI>("Hub/SessionInfo/Length").text);
+        Assert.Equal("text script, binaural beats, text subliminals, picture subliminals", h.Find<TextMeshProUGUI>("Hub/SessionInfo/Features").text);
+        Assert.False(h.Find("Hub/SessionInfo/CustomSettings/Toggle_Loop").activeSelf);
+        h.Run("click Hub/SessionInfo/CustomSettings/Toggle_Override", "click Hub/SessionInfo/CustomSettings/Toggle_Loop");
+        var general = Object.FindObjectOfType<GeneralManager>();
+        Assert.True(general.overrideIsSet && general.overrideShouldLoop && !general.overrideNoMenu);
+        HostCommands.Click(Item(h, "Timed"));
+        Assert.Equal("1 minute, 30 seconds", h.Find<TextMeshProUGUI>("Hub/SessionInfo/Length").text);
+        Assert.Equal("None", h.Find<TextMeshProUGUI>("Hub/SessionInfo/Features").text);
+        Assert.False(general.overrideIsSet);
+    }
+
+    [Fact]
+    public void DeleteRemovesTheSessionFilesAndTheEntry()
+    {
+        using var h = AtHub();
+        Imported(h, "Gone", null, pictures: 1);
+        h.Run("click Hub/MainMenuRoot/Library", "wait 1");
+        HostCommands.Click(Item(h, "Gone"));
+        h.Run("click Hub/SessionInfo/Delete", "wait 0.1");
+        Assert.Equal("Gone", h.Find<TextMeshProUGUI>("Hub/DeleteMenuRoot/DeleteInfo/Title").text);
+        h.Run("click Hub/DeleteMenuRoot/DeleteInfo/Confirm", "wait 1");
+        Assert.False(File.Exists(Application.persistentDataPath + "/.v1Sessions/Gone.mmmcore"));
+        Assert.False(Directory.Exists(Application.persistentDataPath + "/.v1Sessions/Gone"));
+        Assert.Equal(new[] { "Breathe and Relax" }, Listed(h));
+    }
+
+    [Fact]
+    public void ImportListsFilesAndImportsPlainAndFinalizedSessionsButNotBrokenOnes()
+    {
+        using var h = AtHub();
+        string imports = Path.Combine(h.Home, "Documents", "torrador_imports");
+        Sessions.Make(imports, "Plain", null);
+        Sessions.MakeFinalized(imports, "Sealed", "kept secret");
+        File.WriteAllText(Path.Combine(imports, "Broken.torrador"), "no zip");
+        Imported(h, "Known", null);
+        File.Copy(Sessions.Make(Path.Combine(h.DataPath, "known"), "Known", null), Path.Combine(imports, "Known.torrador"));
+        h.Run("click Hub/MainMenuRoot/Import", "wait 1");
+        var items = h.Find("Hub/ImportMenuRoot/Browser/Content").GetComponentsInChildren<ImportableFileButton>();
+        string Status(ImportableFileButton b) => b.transform.Find("Status").GetComponent<TextMeshProUGUI>().text;
+        ImportableFileButton Item(string name) => items.Single(b => b.transform.Find("Name").GetComponent<TextMeshProUGUI>().text == name);
+        Assert.Equal(4, items.Length);
+        Assert.Equal("Session already in Library", Status(Item("Known")));
+        Assert.Equal("Session is not yet in Library", Status(Item("Plain")));
+        foreach (var name in new[] { "Plain", "Sealed", "Broken" }) HostCommands.Click(Item(name).gameObject);
+        h.Run("wait 0.2");
+        Assert.Equal("Imported successfully", Status(Item("Plain")));
+        Assert.Equal("Imported successfully", Status(Item("Sealed")));
+        Assert.Equal("Import maybe failed?!", Status(Item("Broken")));
+        Assert.True(Item("Broken").transform.Find("ImportFailed").gameObject.activeSelf);
+        h.Run("click Hub/ImportMenuRoot/Back", "click Hub/MainMenuRoot/Library", "wait 1");
+        Assert.Equal(new[] { "Breathe and Relax", "Known", "Plain", "Sealed" }, Listed(h).OrderBy(n => n == "Breathe and Relax" ? "" : n));
+        Assert.False(File.Exists(Application.persistentDataPath + "/.v1Sessions/Sealed.mmmmm"));
+    }
+
+    [Fact]
+    public void SettingsAreKeptAndAppliedToViewAngleAndGaze()
+    {
+        using var h = AtHub(headset: true);
+        var gaze = Object.FindObjectOfType<Staredown>();
+        h.Run("click Hub/MainMenuRoot/Settings", "wait 0.1", "click Hub/SettingsMenuRoot/Settings/GazeButtons/Toggle");
+        Assert.True(gaze.UseGazing);
+        h.Run("click Hub/SettingsMenuRoot/Settings/GazeButtons/Toggle");
+        Assert.False(gaze.UseGazing);
+        h.Run("click Hub/SettingsMenuRoot/Settings/BrainSyncSfx/Toggle", "click Hub/SettingsMenuRoot/Settings/Laidback", "wait 0.1");
+        Assert.Equal(0, PlayerPrefs.GetInt(SettingsUiManager.brainSyncSfxPrefString, 1));
+        Assert.Equal(335f, h.Find("Player").transform.localEulerAngles.x, 2);
+        for (int i = 0; i < 4; i++) h.Run("click Hub/SettingsMenuRoot/Settings/Down");
+        Assert.Equal(-5, PlayerPrefs.GetInt(SettingsUiManager.PositionAnglePrefString));
+        for (int i = 0; i < 4; i++) h.Run("click Hub/SettingsMenuRoot/Settings/Down");
+        Assert.Equal(10, PlayerPrefs.GetInt(SettingsUiManager.PositionAnglePrefString));
+        h.Run("click Hub/SettingsMenuRoot/Settings/Bed");
+        for (int i = 0; i < 4; i++) h.Run("click Hub/SettingsMenuRoot/Settings/Up");
+        Assert.Equal(-85, PlayerPrefs.GetInt(SettingsUiManager.PositionAnglePrefString));
+
+        TorradorSceneManager.GetInstance().TransitionTo("hub");
+        h.Run("wait 2", "click Hub/MainMenuRoot/Settings", "wait 0.1");
+        Assert.False(h.Find<VrUGuiToggle>("Hub/SettingsMenuRoot/Settings/BrainSyncSfx/Toggle").IsOn);
+        Assert.True(h.Find<VrUGuiToggle>("Hub/SettingsMenuRoot/Settings/BrainSyncVfx/Toggle").IsOn);
+    }
+
+    [Fact]
+    public void LegalTextIsFetchedThroughTheProxyStoredAndShown()
+    {
+        var proxy = new TcpListener(IPAddress.Loopback, 0);
+        proxy.Start();
+        string request = null;
+        var serving = Task.Run(() =>
+        {
+            using var client = proxy.AcceptTcpClient();
+            var stream = client.GetStream();
+            var reader = new StreamReader(stream);
+            request = reader.ReadLine();
+            while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+            var body = Encoding.UTF8.GetBytes("Imprint: Torrador");
+            stream.Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n"));
+            stream.Write(body);
+        });
+        Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:" + ((IPEndPoint)proxy.LocalEndpoint).Port);
+        using var h = AtHub();
+        h.Run("click Hub/MainMenuRoot/Legal", "wait 0.1", "click Hub/LegalMenuRoot/Download");
+        for (int i = 0; i < 200 && h.Find<TextMeshProUGUI>("Hub/LegalMenuRoot/Impress/Text").text == ""; i++)
+        {
+            Thread.Sleep(10);
+            h.Run("wait 0.02");
+        }
+        proxy.Stop();
+        Environment.SetEnvironmentVariable("HTTP_PROXY", null);
+        Assert.Equal("GET http://downloads.example/torrador/legal.txt HTTP/1.1", request);
+        Assert.Equal("Imprint: Torrador", File.ReadAllText(Application.persistentDataPath + "/legal.txt"));
+        Assert.Equal("Imprint: Torrador", h.Find<TextMeshProUGUI>("Hub/LegalMenuRoot/Impress/Text").text);
+    }
+
+    [Fact]
+    public void QuitFadesOutAndEndsTheProgramAndEscapeQuitsToo()
+    {
+        using (var h = AtHub())
+        {
+            h.Run("click Hub/MainMenuRoot/Quit", "wait 0.1");
+            Assert.False(EngineHost.QuitRequested);
+            h.Run("wait 0.3");
+            Assert.True(EngineHost.QuitRequested);
+            Assert.Equal(1f, h.Find("LoadingCanvas/Quitting").GetComponent<CanvasGroup>().alpha, 2);
+        }
+        using (var h = AtHub())
+        {
+            h.Run("key Escape");
+            Assert.True(EngineHost.QuitRequested);
+        }
+    }
+}
