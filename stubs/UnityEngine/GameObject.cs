@@ -68,10 +68,11 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 
+        /// <summary>This object is always searched; its children only when active, unless includeInactive.</summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
-            var result = new List<T>();
-            Collect(this, includeInactive, result);
+            var result = new List<T>(GetComponents<T>());
+            foreach (var child in transform.children.ToArray()) Collect(child.gameObject, includeInactive, result);
             return result.ToArray();
         }
 
