@@ -14,9 +14,7 @@ namespace UltimateTerrains
         public double DistanceSquared(Vector3d other) => DistanceSquared(this, other);
         public static double DistanceSquared(Vector3d a, Vector3d b) => (a.x - b.x) * (a.x - b.x) + (a.y - b.y) * (a.y - b.y) + (a.z - b.z) * (a.z - b.z);
         public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.x + b.x, a.y + b.y, a.z + b.z);
-        public static Vector3d operator -(Vector3d a, Vector3d b) => new Vector3d(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3d operator *(Vector3d a, double d) => new Vector3d(a.x * d, a.y * d, a.z * d);
-        public override string ToString() => $"({x}, {y}, {z})";
     }
 
     public struct Vector3i

@@ -29,6 +29,7 @@ namespace UnityEngine
             Application.persistentDataPath = persistentDataPath;
             if (dataPath != null) Application.dataPath = dataPath;
             Application.targetFrameRate = -1;
+            Application.isPlaying = true;
             PlayerPrefs.Forget();
             dialogAnswers.Clear();
             Engine.sceneBuilders.Clear();
@@ -73,6 +74,9 @@ namespace UnityEngine
         }
 
         public static bool QuitRequested => Engine.quitRequested;
+
+        /// <summary>Play mode (true) or the editor outside it (false), as Application.isPlaying reports.</summary>
+        public static bool Playing { set => Application.isPlaying = value; }
 
         public static void KeyDown(KeyCode key) { Input.held.Add(key); Input.down.Add(key); }
         public static void KeyUp(KeyCode key) { Input.held.Remove(key); Input.up.Add(key); }

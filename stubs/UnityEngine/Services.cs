@@ -121,7 +121,7 @@ namespace UnityEngine
         public static string dataPath { get; internal set; } = Path.Combine(AppContext.BaseDirectory, "Data");
         public static string streamingAssetsPath => dataPath + "/StreamingAssets";
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static bool isPlaying => true;
+        public static bool isPlaying { get; internal set; } = true;
         public static int targetFrameRate { get; set; } = -1;
 
         public static string persistentDataPath
