@@ -18,6 +18,9 @@ public static class Program
             case "player":
                 Start(data, PlayerScenes.Start);
                 return 0;
+            case "loginserver":
+                Start(data, () => LoginServerStart.Create(args));
+                return 0;
             default:
                 Console.Error.WriteLine("usage: dotnet run --project example -- player|sessionmaker|loginserver [--data DIR]");
                 return 2;
