@@ -167,6 +167,7 @@ public class BrainSyncDown : MonoBehaviour
     public void StartNow()
     {
         binauralEmitter.gameObject.SetActive(useBinauralBeats || useIsochronicMode);
+        binauralEmitter.useIsochronics = useIsochronicMode;
         blinker.gameObject.SetActive(useSlowStrobe);
 
         blinker.SetTurnedOn(useSlowStrobe);

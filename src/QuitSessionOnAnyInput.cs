@@ -27,6 +27,6 @@ public class QuitSessionOnAnyInput : MonoBehaviour
 
     private void QuitSession()
     {
-        SceneManager.LoadScene("hub");
+        TorradorSceneManager.GetInstance().TransitionTo("hub");
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -31,6 +32,21 @@ public sealed class Harness : IDisposable
         Commands = new HostCommands(Log);
         SceneManager.sceneLoaded += (scene, mode) => Log.WriteLine("[host] scene loaded: " + scene.name);
     }
+
+    /// <summary>The player started and waited until the hub shows; the warning pref off unless asked for.</summary>
+    public static Harness AtHub(bool warning = false, bool headset = false)
+    {
+        var h = new Harness();
+        if (headset) EngineHost.SetHeadset("OpenVR", "Vive MV", 90);
+        if (!warning) PlayerPrefs.SetInt(SettingsUiManager.startWithWarningPrefString, 0);
+        PlayerScenes.Start();
+        h.Run("wait 4");
+        return h;
+    }
+
+    /// <summary>The library's entry with that title (the library must be shown).</summary>
+    public GameObject LibraryItem(string title) =>
+        Find("Hub/LibraryMenuRoot/List/Content").GetComponentsInChildren<TMPro.TextMeshProUGUI>().Single(t => t.text == title).transform.parent.gameObject;
 
     public void Run(params string[] commands)
     {

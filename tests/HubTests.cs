@@ -14,34 +14,13 @@ using Object = UnityEngine.Object;
 
 public class HubTests
 {
-    /// <summary>The player started and waited until the hub shows; the warning pref off unless asked for.</summary>
-    private static Harness AtHub(bool warning = false, bool headset = false)
-    {
-        var h = new Harness();
-        if (headset) EngineHost.SetHeadset("OpenVR", "Vive MV", 90);
-        if (!warning) PlayerPrefs.SetInt(SettingsUiManager.startWithWarningPrefString, 0);
-        PlayerScenes.Start();
-        h.Run("wait 4");
-        return h;
-    }
-
-    private static string Imported(Harness h, string name, System.Action<Session_1_1> edit, int pictures = 0, float audio = 0)
-    {
-        string file = Sessions.Make(Path.Combine(h.DataPath, "made"), name, edit, pictures, audio);
-        Assert.True(TorradorFileHandler.UnzipTemporaryFile(file));
-        return file;
-    }
-
-    private static GameObject Item(Harness h, string title) =>
-        h.Find("Hub/LibraryMenuRoot/List/Content").GetComponentsInChildren<TextMeshProUGUI>().Single(t => t.text == title).transform.parent.gameObject;
-
     private static string[] Listed(Harness h) =>
         h.Find("Hub/LibraryMenuRoot/List/Content").GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text).ToArray();
 
     [Fact]
     public void HealthWarningFirstWithDelayedOkThenMainMenuAndBackVariantLater()
     {
-        using var h = AtHub(warning: true);
+        using var h = Harness.AtHub(warning: true);
         Assert.True(h.Find("Hub/HealthInfoMenuRoot").activeSelf);
         Assert.False(h.Find("Hub/MainMenuRoot").activeSelf);
         var ok = h.Find<VrUGuiButton>("Hub/HealthInfoMenuRoot/HealthInfo/OK");
@@ -63,8 +42,8 @@ public class HubTests
     [Fact]
     public void LibraryListsBuiltInAndImportedSessionsWithIconsAndMovesLegacyFolder()
     {
-        using var h = AtHub();
-        Imported(h, "Calm", s => { s.ContainsIconPng = true; s.IconData = Sessions.Png(8, 4); });
+        using var h = Harness.AtHub();
+        Sessions.Imported(h, "Calm", s => { s.ContainsIconPng = true; s.IconData = Sessions.Png(8, 4); });
         string legacy = Application.persistentDataPath + "/v1Sessions";
         Directory.CreateDirectory(legacy);
         File.Move(Application.persistentDataPath + "/.v1Sessions/Calm.mmmcore", legacy + "/Calm.mmmcore");
@@ -73,26 +52,26 @@ public class HubTests
         h.Run("click Hub/MainMenuRoot/Library", "wait 1");
         Assert.False(Directory.Exists(legacy));
         Assert.Equal(new[] { "Breathe and Relax", "Calm" }, Listed(h));
-        Assert.Equal(8, Item(h, "Calm").transform.Find("Image").GetComponent<Image>().sprite.texture.width);
+        Assert.Equal(8, h.LibraryItem("Calm").transform.Find("Image").GetComponent<Image>().sprite.texture.width);
         Assert.False(h.Find("Hub/LibraryMenuRoot/List/Spinner").activeSelf);
     }
 
     [Fact]
     public void DetailsShowTextsLengthFeaturesAndOverridesReachGeneralManager()
     {
-        using var h = AtHub();
-        Imported(h, "Deep", s =>
+        using var h = Harness.AtHub();
+        Sessions.Imported(h, "Deep", s =>
         {
             s.Description = "Going deeper";
             s.textScript = "0|2|hello";
             s.mindSyncSettings.UseBinauralBeats = true;
             s.textSubliminals.Subliminals = "relax";
         }, pictures: 1);
-        Imported(h, "Timed", s => { s.mindSyncSettings.CustomLength = 90; });
+        Sessions.Imported(h, "Timed", s => { s.mindSyncSettings.CustomLength = 90; });
         h.Run("click Hub/MainMenuRoot/Library", "wait 1", "click Hub/LibraryMenuRoot/List/Content/SessionItem(Clone)");
         Assert.Equal("Breathe and Relax", h.Find<TextMeshProUGUI>("Hub/SessionInfo/Title").text);
         Assert.False(h.Find("Hub/SessionInfo/Delete").activeSelf);
-        HostCommands.Click(Item(h, "Deep"));
+        HostCommands.Click(h.LibraryItem("Deep"));
         Assert.Equal("Going deeper", h.Find<TextMeshProUGUI>("Hub/SessionInfo/Description").text);
         Assert.Equal("Unknown, play once to determine", h.Find<TextMeshProUGUI>("Hub/SessionInfo/Length").text);
         Assert.Equal("text script, binaural beats, text subliminals, picture subliminals", h.Find<TextMeshProUGUI>("Hub/SessionInfo/Features").text);
@@ -100,7 +79,7 @@ public class HubTests
         h.Run("click Hub/SessionInfo/CustomSettings/Toggle_Override", "click Hub/SessionInfo/CustomSettings/Toggle_Loop");
         var general = Object.FindObjectOfType<GeneralManager>();
         Assert.True(general.overrideIsSet && general.overrideShouldLoop && !general.overrideNoMenu);
-        HostCommands.Click(Item(h, "Timed"));
+        HostCommands.Click(h.LibraryItem("Timed"));
         Assert.Equal("1 minute, 30 seconds", h.Find<TextMeshProUGUI>("Hub/SessionInfo/Length").text);
         Assert.Equal("None", h.Find<TextMeshProUGUI>("Hub/SessionInfo/Features").text);
         Assert.False(general.overrideIsSet);
@@ -109,10 +88,10 @@ public class HubTests
     [Fact]
     public void DeleteRemovesTheSessionFilesAndTheEntry()
     {
-        using var h = AtHub();
-        Imported(h, "Gone", null, pictures: 1);
+        using var h = Harness.AtHub();
+        Sessions.Imported(h, "Gone", null, pictures: 1);
         h.Run("click Hub/MainMenuRoot/Library", "wait 1");
-        HostCommands.Click(Item(h, "Gone"));
+        HostCommands.Click(h.LibraryItem("Gone"));
         h.Run("click Hub/SessionInfo/Delete", "wait 0.1");
         Assert.Equal("Gone", h.Find<TextMeshProUGUI>("Hub/DeleteMenuRoot/DeleteInfo/Title").text);
         h.Run("click Hub/DeleteMenuRoot/DeleteInfo/Confirm", "wait 1");
@@ -124,12 +103,12 @@ public class HubTests
     [Fact]
     public void ImportListsFilesAndImportsPlainAndFinalizedSessionsButNotBrokenOnes()
     {
-        using var h = AtHub();
+        using var h = Harness.AtHub();
         string imports = Path.Combine(h.Home, "Documents", "torrador_imports");
         Sessions.Make(imports, "Plain", null);
         Sessions.MakeFinalized(imports, "Sealed", "kept secret");
         File.WriteAllText(Path.Combine(imports, "Broken.torrador"), "no zip");
-        Imported(h, "Known", null);
+        Sessions.Imported(h, "Known", null);
         File.Copy(Sessions.Make(Path.Combine(h.DataPath, "known"), "Known", null), Path.Combine(imports, "Known.torrador"));
         h.Run("click Hub/MainMenuRoot/Import", "wait 1");
         var items = h.Find("Hub/ImportMenuRoot/Browser/Content").GetComponentsInChildren<ImportableFileButton>();
@@ -152,7 +131,7 @@ public class HubTests
     [Fact]
     public void SettingsAreKeptAndAppliedToViewAngleAndGaze()
     {
-        using var h = AtHub(headset: true);
+        using var h = Harness.AtHub(headset: true);
         var gaze = Object.FindObjectOfType<Staredown>();
         h.Run("click Hub/MainMenuRoot/Settings", "wait 0.1", "click Hub/SettingsMenuRoot/Settings/GazeButtons/Toggle");
         Assert.True(gaze.UseGazing);
@@ -193,7 +172,7 @@ public class HubTests
             stream.Write(body);
         });
         Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:" + ((IPEndPoint)proxy.LocalEndpoint).Port);
-        using var h = AtHub();
+        using var h = Harness.AtHub();
         h.Run("click Hub/MainMenuRoot/Legal", "wait 0.1", "click Hub/LegalMenuRoot/Download");
         for (int i = 0; i < 200 && h.Find<TextMeshProUGUI>("Hub/LegalMenuRoot/Impress/Text").text == ""; i++)
         {
@@ -210,7 +189,7 @@ public class HubTests
     [Fact]
     public void QuitFadesOutAndEndsTheProgramAndEscapeQuitsToo()
     {
-        using (var h = AtHub())
+        using (var h = Harness.AtHub())
         {
             h.Run("click Hub/MainMenuRoot/Quit", "wait 0.1");
             Assert.False(EngineHost.QuitRequested);
@@ -218,7 +197,7 @@ public class HubTests
             Assert.True(EngineHost.QuitRequested);
             Assert.Equal(1f, h.Find("LoadingCanvas/Quitting").GetComponent<CanvasGroup>().alpha, 2);
         }
-        using (var h = AtHub())
+        using (var h = Harness.AtHub())
         {
             h.Run("key Escape");
             Assert.True(EngineHost.QuitRequested);

@@ -32,6 +32,14 @@ public static class Sessions
         return path;
     }
 
+    /// <summary>A session made and imported into the player's library, as its import does.</summary>
+    public static string Imported(Harness h, string name, Action<Session_1_1> edit, int pictures = 0, float audioSeconds = 0)
+    {
+        string file = Make(Path.Combine(h.DataPath, "made"), name, edit, pictures, audioSeconds);
+        Xunit.Assert.True(TorradorFileHandler.UnzipTemporaryFile(file));
+        return file;
+    }
+
     /// <summary>A finalized session: name.mmmfinal and name.mmmmm, the ciphered plain session, as the player's import reads them.</summary>
     public static string MakeFinalized(string folder, string name, string description)
     {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using CurvedUI;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityStandardAssets.Water;
 using static Widgets;
 
 public static partial class PlayerScenes
@@ -120,7 +121,45 @@ public static partial class PlayerScenes
         fileButton.OnClicked.AddListener(importable.OnClicked);
         browser.FileItemButtonPrefab = file;
 
+        Scenery(t);
+
         Build.Ui("Impress", legal.transform).AddComponent<ImpressManager>().Set("legalText", Text("Text", legal.transform.Find("Impress")));
         Button("Download", legal.transform, 0, -300, () => Object.FindObjectOfType<GeneralManager>().DownloadLegalText());
+    }
+
+    /// <summary>The hub's surroundings: attract-mode spirals, sky, water and a background that follow the viewer.</summary>
+    private static void Scenery(Transform canvas)
+    {
+        var background = Build.Ui("Background", canvas, 960, 540, 1920, 1080);
+        var image = background.AddComponent<Image>();
+        image.material = new Material();
+        background.AddComponent<SimpleUiTextureAnimator>().rotation = new Vector2(0.1f, 0.05f);
+
+        var scenery = Build.Go("Scenery");
+        scenery.AddComponent<SyncPositionWithMainCam>();
+        var spirals = Build.Go("Spirals", scenery.transform).AddComponent<SpiralChanger>();
+        spirals.transform.localPosition = new Vector3(0, 1.6f, 8);
+        foreach (var name in SpiralNames)
+        {
+            var spiral = Build.Go(name, spirals.transform, active: false);
+            spiral.AddComponent<MeshRenderer>();
+            spiral.AddComponent<SimpleRotator>().rotation = new Vector3(0, 0, 30);
+        }
+        var colours = spirals.transform.GetChild(0).gameObject;
+        colours.AddComponent<SpiralGenerator>();
+        var slider = colours.AddComponent<ColorSliderTest>();
+        slider.color1Start = Color.red;
+        slider.color2Start = Color.blue;
+        scenery.AddComponent<AttractModeManager>().Set("spiralChanger", spirals);
+
+        var sky = Build.Go("Sky", scenery.transform);
+        sky.AddComponent<MeshRenderer>();
+        sky.AddComponent<SimpleTextureRotator>().rotation = new Vector2(0.02f, 0);
+        var water = Build.Go("Water", scenery.transform);
+        water.AddComponent<MeshRenderer>();
+        water.AddComponent<Water>();
+        water.AddComponent<WaterPerformance>();
+        water.AddComponent<SimpleWaterHeightAnimator>().Set("HeightVariance", 0.4f).Set("WaveTime", 2f);
+        Build.Go("Horizon").AddComponent<FixPositionToObject>().TargetTransform = Camera.main.transform;
     }
 }

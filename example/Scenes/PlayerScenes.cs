@@ -14,6 +14,8 @@ public static partial class PlayerScenes
         EngineHost.RegisterScene("main", MainScene);
         EngineHost.RegisterScene("splash", Splash);
         EngineHost.RegisterScene("hub", Hub);
+        EngineHost.RegisterScene("SessionPlayer", SessionPlayer);
+        EngineHost.RegisterScene(BuiltInSceneName, BuiltInSession);
     }
 
     /// <summary>Builds the scenes and loads "main", as the player's start does.</summary>
