@@ -1,8 +1,6 @@
-using DG.Tweening;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityStandardAssets.Water;
 using static Widgets;
 
 public static partial class PlayerScenes
@@ -52,8 +50,8 @@ public static partial class PlayerScenes
         var retro = Build.Go("Retro", fx.transform).AddComponent<HypnoScriptManagerRetro1>();
         retro.HypnoText = TextSubliminal("RetroText", retro.transform, 0.5f);
         Build.Go("QuitSession").AddComponent<QuitSessionOnAnyInput>();
-        Build.Go("Tunnel", fx.transform).AddComponent<TunnelEffect.FreeCameraMove>();
-        Build.Go("Viewer", fx.transform).AddComponent<MouseLook>();
+        Build.Go("Tunnel").AddComponent<TunnelEffect.FreeCameraMove>();
+        Build.Go("Viewer").AddComponent<MouseLook>();
         Fader();
         CameraConfig();
     }
