@@ -18,6 +18,7 @@ public static class Program
             case "player":
                 Start(data, PlayerScenes.Start);
                 return 0;
+            case "sessionmaker": Start(data, SessionMakerScene.Start); return 0;
             default:
                 Console.Error.WriteLine("usage: dotnet run --project example -- player|sessionmaker|loginserver [--data DIR]");
                 return 2;

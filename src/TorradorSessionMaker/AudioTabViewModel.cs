@@ -4,7 +4,7 @@ using UnityEngine;
 namespace TorradorSessionMaker {
     /// <summary>
     /// Mirrors the current session's audio file name and length into the audio tab, refreshing on
-    /// every SessionUpdatedEvent.
+    /// every SessionLoadedEvent and SessionUpdatedEvent.
     /// </summary>
     public class AudioTabViewModel {
         public const string NO_AUDIOFILE_STRING = "- None -";
@@ -52,6 +52,11 @@ namespace TorradorSessionMaker {
             this.audioTabView = audioTabView;
             Filename = "";
             EventBus.Instance.Register(this);
+        }
+
+        public void OnEvent(CurrentSessionModel.SessionLoadedEvent unused)
+        {
+            OnEvent((CurrentSessionModel.SessionUpdatedEvent) null);
         }
 
         public void OnEvent(CurrentSessionModel.SessionUpdatedEvent unused)

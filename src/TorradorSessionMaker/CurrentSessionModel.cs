@@ -140,14 +140,16 @@ namespace TorradorSessionMaker {
             }
         }
         /// <summary>
-        /// The temp folder is reset first so files from the previous session do not carry over.
-        /// SessionLoadedEvent is posted instead of an update, so the unsaved flag is left as it
-        /// was.
+        /// The temp folder is reset first, and the icon and picture list with it, so nothing from
+        /// the previous session carries over. SessionLoadedEvent is posted instead of an update,
+        /// so the unsaved flag is left as it was.
         /// </summary>
         public static void Reinitialize() {
             SessionFileHandler.ResetTempFolder();
             _currentSession = new Session_1_1();
             _currentSession.Name = "NewSession1";
+            _sessionIcon = null;
+            ReloadAllPicturesForSession();
             EventBus.Instance.PostEvent(new SessionLoadedEvent());
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for the UIWidgets list view: items from a data source, selection with events.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -30,7 +31,7 @@ namespace UIWidgets
         public ListViewBaseEvent OnSelect = new ListViewBaseEvent();
         public ListViewBaseEvent OnDeselect = new ListViewBaseEvent();
         public int SelectedIndex = -1;
-        private int shown = -1;
+        private List<(Sprite, string)> shown = new List<(Sprite, string)>();
 
         public ObservableList<ListViewIconsItemDescription> DataSource
         {
@@ -45,7 +46,7 @@ namespace UIWidgets
 
         private void Refresh()
         {
-            if (dataSource == null || shown == dataSource.Count && transform.childCount == shown) return;
+            if (dataSource == null || shown.SequenceEqual(dataSource.Select(d => (d.Icon, d.Name)))) return;
             foreach (Transform child in transform) Destroy(child.gameObject);
             for (int i = 0; i < dataSource.Count; i++)
             {
@@ -57,7 +58,7 @@ namespace UIWidgets
                 int index = i;
                 go.AddComponent<Button>().onClick.AddListener(() => Select(index));
             }
-            shown = dataSource.Count;
+            shown = dataSource.Select(d => (d.Icon, d.Name)).ToList();
             if (SelectedIndex >= dataSource.Count) SelectedIndex = -1;
         }
 
