@@ -34,8 +34,10 @@ public static partial class PlayerScenes
         delete = Menu("DeleteMenuRoot", t, () => library);
         var import = Menu("ImportMenuRoot", t, () => main);
         var legal = Menu("LegalMenuRoot", t, () => main);
+        var receive = Menu("ReceiveMenuRoot", t, () => main);
         hub.AddComponent<HubMenuManager>().Set("MainMenuRoot", main).Set("HealthInfoMenuRoot", health);
 
+        Button("Receive", main.transform, 0, 260, () => Switch(main, receive));
         Button("Library", main.transform, 0, 200, () => Switch(main, library));
         Button("Import", main.transform, 0, 140, () => Switch(main, import));
         Button("Settings", main.transform, 0, 80, () => Switch(main, settings));
@@ -120,6 +122,16 @@ public static partial class PlayerScenes
         fileButton.IsGazeable = fileButton.isMouseClickable = true;
         fileButton.OnClicked.AddListener(importable.OnClicked);
         browser.FileItemButtonPrefab = file;
+
+        // The player listens on 47112 and asks the session maker at 47111, so both run on one machine.
+        var panel = Build.Ui("Receive", receive.transform);
+        var transfer = panel.AddComponent<FileTransferServer>();
+        transfer.listenPort = 47112;
+        transfer.remotePort = 47111;
+        var client = panel.AddComponent<TorradorClient>();
+        client.fileTransferServer = transfer;
+        client.StatusText = Text("Status", panel.transform);
+        client.broadcastIp = "127.0.0.1";
 
         Scenery(t);
 

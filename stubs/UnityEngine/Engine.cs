@@ -52,8 +52,11 @@ namespace UnityEngine
 
         static Engine() => Reset();
 
+        /// <summary>Destroys what is left of the last run (its scripts get OnDisable and OnDestroy), then starts afresh.</summary>
         internal static void Reset()
         {
+            if (objects != null)
+                foreach (var root in objects.Where(g => !g.destroyed && g.transform.parentTransform == null).ToList()) DestroyNow(root);
             objects = new List<GameObject>();
             behaviours = new List<Behaviour>();
             scenes = new List<SceneData>();
