@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad }
+    public enum Ease { InOutSine, OutQuad }
 
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T pNewValue);
@@ -15,17 +15,14 @@ namespace DG.Tweening
     public class Tween
     {
         internal float delay, elapsed, duration;
-        internal bool started, killed;
+        internal bool started;
         internal Ease ease = DOTween.defaultEaseType;
         internal TweenCallback onComplete;
         internal Action begin;
         internal Action<float> apply;
 
-        public void Kill() => killed = true;
-
         internal bool Advance(float dt)
         {
-            if (killed) return true;
             if (delay > 0)
             {
                 delay -= dt;
@@ -74,16 +71,7 @@ namespace DG.Tweening
 
         internal static float Evaluate(Ease ease, float t)
         {
-            switch (ease)
-            {
-                case Ease.Linear: return t;
-                case Ease.InSine: return 1f - (float)Math.Cos(t * Math.PI / 2);
-                case Ease.OutSine: return (float)Math.Sin(t * Math.PI / 2);
-                case Ease.InOutSine: return -0.5f * ((float)Math.Cos(Math.PI * t) - 1f);
-                case Ease.InQuad: return t * t;
-                case Ease.InOutQuad: return t < 0.5f ? 2 * t * t : 1 - 2 * (1 - t) * (1 - t);
-                default: return t * (2 - t);
-            }
+            return ease == Ease.InOutSine ? -0.5f * ((float)Math.Cos(Math.PI * t) - 1f) : t * (2 - t);
         }
 
         private static Tweener Add<T>(DOGetter<T> getter, DOSetter<T> setter, T end, float duration, Func<T, T, float, T> lerp)
@@ -117,7 +105,6 @@ namespace DG.Tweening
     {
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
-        public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
     }
 
     public static class ShortcutExtensions

@@ -6,7 +6,7 @@ using UnityEngine;
 public class SpiralGenerator : MonoBehaviour
 {
     public Color colorStart = Color.white;
-    public Color colorEnd = Color.black;
+    public Color colorEnd = new Color(0, 0, 0);
 }
 
 /// <summary>The Cardboard SDK's magnet trigger: a device, it never fires here.</summary>

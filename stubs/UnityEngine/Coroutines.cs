@@ -13,8 +13,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -28,15 +26,11 @@ namespace UnityEngine
         public float progress { get; internal set; }
         public bool isDone { get; private set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-        public event Action<AsyncOperation> completed;
 
         internal void Finish()
         {
             progress = 1f;
             isDone = true;
-            var c = completed;
-            if (c != null) Engine.Invoke(() => c(this));
         }
     }
 

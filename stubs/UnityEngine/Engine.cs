@@ -40,7 +40,6 @@ namespace UnityEngine
         internal static List<Behaviour> behaviours = new List<Behaviour>();
         internal static List<SceneData> scenes = new List<SceneData>();
         internal static List<Object> pendingDestroy = new List<Object>();
-        internal static List<(Object obj, float time)> delayedDestroys = new List<(Object, float)>();
         internal static List<Coroutine> coroutines = new List<Coroutine>();
         internal static List<Invocation> invokes = new List<Invocation>();
         internal static List<SceneOp> sceneOps = new List<SceneOp>();
@@ -61,7 +60,6 @@ namespace UnityEngine
             behaviours = new List<Behaviour>();
             scenes = new List<SceneData>();
             pendingDestroy = new List<Object>();
-            delayedDestroys = new List<(Object, float)>();
             coroutines = new List<Coroutine>();
             invokes = new List<Invocation>();
             sceneOps = new List<SceneOp>();
@@ -276,11 +274,6 @@ namespace UnityEngine
             DG.Tweening.DOTween.UpdateAll(dt);
             Broadcast("LateUpdate");
             AudioPass(dt);
-            foreach (var d in delayedDestroys.Where(d => d.time <= Time.time).ToList())
-            {
-                delayedDestroys.Remove(d);
-                Object.Destroy(d.obj);
-            }
             while (pendingDestroy.Count > 0)
             {
                 var list = pendingDestroy.ToList();

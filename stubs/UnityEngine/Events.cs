@@ -16,8 +16,6 @@ namespace UnityEngine.Events
 
         protected void AddDelegate(Delegate d) { if (d != null) listeners.Add(d); }
         protected void RemoveDelegate(Delegate d) => listeners.Remove(d);
-        public void RemoveAllListeners() => listeners.Clear();
-        public int GetPersistentEventCount() => listeners.Count;
 
         protected void InvokeAll(params object[] args)
         {

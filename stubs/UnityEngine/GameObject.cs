@@ -111,7 +111,6 @@ namespace UnityEngine
         }
 
         public static GameObject FindGameObjectWithTag(string tag) => Engine.LiveObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
     }
 
     public class Component : Object
@@ -165,20 +164,9 @@ namespace UnityEngine
             return c;
         }
 
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-
-        public void StopAllCoroutines()
-        {
-            foreach (var c in Engine.coroutines) if (c.owner == this) c.done = true;
-        }
-
         public void Invoke(string methodName, float time)
         {
             Engine.invokes.Add(new Engine.Invocation { target = this, method = methodName, time = Time.time + Math.Max(0f, time) });
         }
-
-        public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.target == (object)this);
-        public bool IsInvoking(string methodName) => Engine.invokes.Any(i => i.target == (object)this && i.method == methodName);
-        public static void print(object message) => Debug.Log(message);
     }
 }

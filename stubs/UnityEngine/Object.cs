@@ -22,7 +22,6 @@ namespace UnityEngine
 
         public virtual string name { get => objectName; set => objectName = value; }
         public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => instanceId;
 
         internal static bool Alive(Object o) => !ReferenceEquals(o, null) && !o.destroyed;
 
@@ -39,16 +38,11 @@ namespace UnityEngine
         public override int GetHashCode() => instanceId;
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
-        public static void Destroy(Object obj) => Destroy(obj, 0f);
-
-        public static void Destroy(Object obj, float t)
+        /// <summary>Destroys the object at the end of the frame.</summary>
+        public static void Destroy(Object obj)
         {
-            if (!Alive(obj)) return;
-            if (t > 0) Engine.delayedDestroys.Add((obj, Time.time + t));
-            else if (!Engine.pendingDestroy.Contains(obj)) Engine.pendingDestroy.Add(obj);
+            if (Alive(obj) && !Engine.pendingDestroy.Contains(obj)) Engine.pendingDestroy.Add(obj);
         }
-
-        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -58,15 +52,11 @@ namespace UnityEngine
             Engine.MoveToScene(root, Engine.ddolScene);
         }
 
-        public static Object Instantiate(Object original) => Engine.Clone(original, null, null, null);
+        /// <summary>A copy of the object's whole hierarchy under the parent, keeping the original's local pose.</summary>
         public static Object Instantiate(Object original, Transform parent) => Engine.Clone(original, parent, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Engine.Clone(original, parent, instantiateInWorldSpace ? original is GameObject g ? g.transform.position : ((Component)original).transform.position : (Vector3?)null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, null, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Engine.Clone(original, parent, position, rotation);
-        public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
+
+        /// <summary>A copy of the object's whole hierarchy at that pose, in the active scene.</summary>
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Engine.Clone(original, null, position, rotation);
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();

@@ -50,7 +50,6 @@ namespace UnityEngine
         public Material() { }
         public Material(Material source) { color = source.color; mainTexture = source.mainTexture; mainTextureOffset = source.mainTextureOffset; mainTextureScale = source.mainTextureScale; }
         public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
     }
 
     /// <summary>material gives this renderer its own copy of the shared material, as Unity does.</summary>

@@ -15,7 +15,6 @@ namespace UnityEngine.SceneManagement
         public int handle => sceneHandle;
         public string name => Data?.name;
         public bool isLoaded => Data != null && Data.live;
-        public bool IsValid() => isLoaded;
 
         public GameObject[] GetRootGameObjects()
         {
@@ -35,13 +34,10 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
 
-        public static int sceneCount => Engine.scenes.Count;
-
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Engine.QueueLoad(sceneName, mode, true);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Engine.QueueLoad(sceneName, mode, false);
         public static AsyncOperation UnloadSceneAsync(string sceneName) => Engine.QueueUnload(Engine.scenes.FirstOrDefault(s => s.name == sceneName));
         public static AsyncOperation UnloadSceneAsync(Scene scene) => Engine.QueueUnload(Engine.SceneByHandle(scene.handle));
-        public static Scene GetActiveScene() => Engine.activeScene == null ? default : new Scene(Engine.activeScene.handle);
 
         public static Scene GetSceneByName(string name)
         {

@@ -38,16 +38,11 @@ namespace UnityEngine
         };
 
         public static Vector3 mousePosition { get; internal set; }
-        public static bool anyKey => held.Count > 0;
         public static bool anyKeyDown => down.Count > 0;
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-        public static bool GetMouseButton(int button) => held.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonDown(int button) => down.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => up.Contains(KeyCode.Mouse0 + button);
         private static KeyCode[] Button(string name) => buttons.TryGetValue(name, out var k) ? k : new KeyCode[0];
-        public static bool GetButton(string name) => Button(name).Any(held.Contains);
         public static bool GetButtonDown(string name) => Button(name).Any(down.Contains);
         public static bool GetButtonUp(string name) => Button(name).Any(up.Contains);
 
@@ -99,8 +94,6 @@ namespace UnityEngine
         }
 
         public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values));
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
         public static void SetInt(string key, int value) => Set(key, value);
         public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value);
