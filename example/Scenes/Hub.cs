@@ -15,7 +15,8 @@ public static partial class PlayerScenes
     {
         var hub = Build.Ui("Hub", null, 0, 0, 1920, 1080);
         hub.AddComponent<Canvas>().renderMode = RenderMode.ScreenSpaceCamera;
-        hub.AddComponent<CurvedUIRaycaster>();
+        var raycaster = hub.AddComponent<CurvedUIRaycaster>();
+        hub.AddComponent<MouseRayToCuiController>().CuiRaycaster = raycaster;
         hub.AddComponent<QuitOnEscape>();
         var t = hub.transform;
 
@@ -41,11 +42,19 @@ public static partial class PlayerScenes
         Button("Settings", main.transform, 0, 80, () => Switch(main, settings));
         Button("Legal", main.transform, 0, 20, () => Switch(main, legal));
         Button("Quit", main.transform, 0, -40, scenes.QuitToDesktop);
+        var spiralButton = Build.Ui("Spiral", main.transform, -500, -300, 100, 100);
+        spiralButton.AddComponent<MeshRenderer>();
+        var nextSpiral = spiralButton.AddComponent<VrGuiButton>();
+        nextSpiral.IsGazeable = true;
+        nextSpiral.OnClicked.AddListener(() => Object.FindObjectOfType<SpiralChanger>().NextSpiral());
+        Text("DesktopHint", main.transform, "Click a button or choose one with the arrow keys.", 0, -120).gameObject.AddComponent<VrPlatformDependentGameObject>()
+            .Set("platformFilterMask", new List<TorradorVrManager.VrPlatform> { TorradorVrManager.VrPlatform.NONE }).Set("activeOnMaskInclusion", true);
 
         var healthInfo = Build.Ui("HealthInfo", health.transform).AddComponent<HealthInfoRoot>();
         Text("Warning", healthInfo.transform, "Health warning: flashing lights and sounds can cause seizures.");
         healthInfo.Set("BackButton", Button("Back", healthInfo.transform, -100, -100, () => Switch(health, settings)).gameObject)
             .Set("OkButton", Button("OK", healthInfo.transform, 100, -100, () => Switch(health, main)).gameObject);
+        healthInfo.transform.Find("OK").gameObject.AddComponent<ActivateVrUiGuiElementOnInput>().Set("vrUnifiedInput", TorradorVrManager.UnifiedInput.FIRE);
 
         var prefs = Build.Ui("Settings", settings.transform).AddComponent<SettingsUiManager>();
         VrUGuiToggle SettingToggle(string name, float y, System.Action update) =>
@@ -86,9 +95,21 @@ public static partial class PlayerScenes
             info.OnDeleteButton(deleteInfo);
         }).gameObject);
 
-        var list = Build.Ui("List", library.transform).AddComponent<SessionListHandler>();
+        var list = Build.Ui("List", library.transform, 0, 0, 600, 400).AddComponent<SessionListHandler>();
         list.ScrollviewContentRoot = Build.Ui("Content", list.transform, 0, 0, 600, 800).transform;
         list.Set("Spinner", Build.Ui("Spinner", list.transform));
+        var scroll = list.gameObject.AddComponent<ScrollRect>();
+        scroll.content = (RectTransform)list.ScrollviewContentRoot;
+        scroll.viewport = (RectTransform)list.transform;
+        var scroller = list.gameObject.AddComponent<AutoScroller>();
+        void ScrollZone(string name, float y, System.Action<bool> scrollWhile)
+        {
+            var zone = Build.Ui(name, list.transform, -350, y, 60, 100).AddComponent<VrGuiGazeOver>();
+            zone.OnGazeOn.AddListener(() => scrollWhile(true));
+            zone.OnGazeOff.AddListener(scroller.StopScroll);
+        }
+        ScrollZone("ScrollUp", 150, scroller.SetScrollUp);
+        ScrollZone("ScrollDown", -150, scroller.SetScrollDown);
         var item = Build.Ui("SessionItem", library.transform, 0, 0, 600, 60, active: false);
         var container = item.AddComponent<SessionContainer>();
         item.AddComponent<Image>();

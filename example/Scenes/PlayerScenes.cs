@@ -34,6 +34,12 @@ public static partial class PlayerScenes
         var camera = Build.Go("Main Camera", player.transform);
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>();
+        foreach (var eye in new[] { SingleEyeCamera.Eye.Left, SingleEyeCamera.Eye.Right })
+        {
+            var eyeCamera = Build.Go(eye + "EyeCamera", camera.transform);
+            eyeCamera.AddComponent<Camera>();
+            eyeCamera.AddComponent<SingleEyeCamera>().RenderOnlyToEye = eye;
+        }
 
         var canvas = Build.Ui("LoadingCanvas", null, 0, 0, 1920, 1080);
         CanvasGroup Group(string name)
@@ -65,7 +71,8 @@ public static partial class PlayerScenes
         var pointer = Build.Go("Pointer", gazer.transform);
         var progress = Build.Go("Progress", pointer.transform).AddComponent<MeshRenderer>();
         gazer.Set("Pointer", pointer.transform).Set("Laser", Build.Go("Laser", gazer.transform).transform)
-            .Set("gazeProgressRenderer", progress).Set("_vrManager", vr).Set("MaxDistance", 10f);
+            .Set("gazeProgressRenderer", progress).Set("_vrManager", vr).Set("MaxDistance", 10f)
+            .Set("useExperimentalKeyboardControl", true);
 
         foreach (var root in new GameObject[] { player, canvas, vr.gameObject, sceneManager.gameObject, general, gazer.gameObject })
             Object.DontDestroyOnLoad(root);

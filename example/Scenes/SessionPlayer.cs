@@ -54,6 +54,10 @@ public static partial class PlayerScenes
         Build.Go("QuitSession").AddComponent<QuitSessionOnAnyInput>();
         Build.Go("Tunnel", fx.transform).AddComponent<TunnelEffect.FreeCameraMove>();
         Build.Go("Viewer", fx.transform).AddComponent<MouseLook>();
+        var oldGaze = Build.Go("OldGazer").AddComponent<OldStaredown>();
+        oldGaze.Pointer = Build.Go("Pointer", oldGaze.transform).transform;
+        Build.Go("Progress", oldGaze.Pointer).AddComponent<MeshRenderer>();
+        oldGaze.MaxDistance = 10;
         Fader();
         CameraConfig();
     }
