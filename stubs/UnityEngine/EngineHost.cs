@@ -24,6 +24,7 @@ namespace UnityEngine
             XRSettings.supportedDevices = new string[0];
             XRSettings.eyeTextureResolutionScale = XRSettings.renderViewportScale = 1f;
             XRDevice.refreshRate = 0;
+            SetScreen(1920, 1080, 60);
             Time.time = 0;
             Time.frameCount = 0;
             Application.persistentDataPath = persistentDataPath;

@@ -26,7 +26,7 @@ namespace UnityEngine.XR
         public static float eyeTextureResolutionScale { get; set; } = 1f;
         public static float renderViewportScale { get; set; } = 1f;
 
-        /// <summary>Takes effect at the end of the frame; only a device in supportedDevices loads.</summary>
+        /// <summary>Only a device in supportedDevices loads.</summary>
         public static void LoadDeviceByName(string deviceName)
         {
             if (Array.IndexOf(supportedDevices, deviceName) >= 0) loadedDeviceName = deviceName;
@@ -38,8 +38,7 @@ namespace UnityEngine.XR
         public static bool isPresent { get; internal set; }
         public static string model { get; internal set; } = "";
         public static float refreshRate { get; internal set; }
-        internal static TrackingSpaceType trackingSpace;
-        public static TrackingSpaceType GetTrackingSpaceType() => trackingSpace;
+        public static TrackingSpaceType GetTrackingSpaceType() => TrackingSpaceType.Stationary;
     }
 
     public static class InputTracking
