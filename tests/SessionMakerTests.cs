@@ -68,21 +68,10 @@ public class SessionMakerTests
 
     private static bool Red(Harness h, string path) => h.Find<Image>(path).color == Color.red;
 
-    /// <summary>A wav of 1000 bytes a second, silent.</summary>
-    private static string Wav(Harness h, int seconds)
-    {
-        string path = h.DataPath + "/tone.wav";
-        int n = 1000 * seconds;
-        using var w = new BinaryWriter(File.Create(path));
-        w.Write("RIFF"u8); w.Write(36 + n); w.Write("WAVEfmt "u8); w.Write(16); w.Write((short)1); w.Write((short)1);
-        w.Write(1000); w.Write(1000); w.Write((short)1); w.Write((short)8); w.Write("data"u8); w.Write(n); w.Write(new byte[n]);
-        return path;
-    }
-
     private static string Png(Harness h, string name, int width, int height)
     {
         string path = h.DataPath + "/" + name;
-        File.WriteAllBytes(path, new Texture2D(width, height).EncodeToPNG());
+        File.WriteAllBytes(path, Sessions.Png(width, height));
         return path;
     }
 
@@ -126,7 +115,7 @@ public class SessionMakerTests
     public void M3_AudioFileWithItsLengthThenCleared()
     {
         using var h = Maker();
-        h.Run("click " + F + "Tabs/Audio", "pick " + Wav(h, 65), "click " + F + "Audio/Browse", "wait 0.1");
+        h.Run("click " + F + "Tabs/Audio", "pick " + Sessions.Wav(h.DataPath, 65), "click " + F + "Audio/Browse", "wait 0.1");
         Assert.Equal(("tone.wav", "1 minute, 5 seconds"), (Text(h, F + "Audio/Filename"), Text(h, F + "Audio/Length")));
         var (core, addendum, entries) = SaveNewLoad(h);
         Assert.Equal(("tone.wav", 65f), (core.audiofile.Path, addendum.Audiolength));
@@ -324,7 +313,7 @@ public class SessionMakerTests
         const string S = "Window/Summary/Root/";
         Assert.True(h.Find("Window/Summary/Root").activeSelf);
         Assert.Equal(("NewSession1", "", "No"), (Text(h, S + "Name"), Text(h, S + "Length"), Text(h, S + "Looping")));
-        h.Run("click " + F + "Tabs/Audio", "pick " + Wav(h, 65), "click " + F + "Audio/Browse", "wait 0.1");
+        h.Run("click " + F + "Tabs/Audio", "pick " + Sessions.Wav(h.DataPath, 65), "click " + F + "Audio/Browse", "wait 0.1");
         Assert.Equal("1 minute, 5 seconds", Text(h, S + "Length"));
         h.Run("click " + F + "Tabs/TextScript", "wait 0.1", "type " + F + "TextScript/Input 0 | 90 | x", "wait 0.1");
         Assert.Equal("1 minute, 30 seconds", Text(h, S + "Length"));

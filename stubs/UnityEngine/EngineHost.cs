@@ -118,15 +118,6 @@ namespace UnityEngine
             if (wasTracked != tracked) InputTracking.Raise(tracked ? "acquired" : "lost", state);
         }
 
-        public static void RemoveNode(XRNode node)
-        {
-            int i = InputTracking.states.FindIndex(s => s.nodeType == node);
-            if (i < 0) return;
-            var state = InputTracking.states[i];
-            InputTracking.states.RemoveAt(i);
-            InputTracking.Raise("removed", state);
-        }
-
         public static void SetScreen(int width, int height, int refreshRate)
         {
             Screen.width = width;

@@ -54,7 +54,7 @@ namespace UnityEngine.XR
 
         internal static void Raise(string which, XRNodeState state)
         {
-            var e = which == "added" ? nodeAdded : which == "removed" ? nodeRemoved : which == "acquired" ? trackingAcquired : trackingLost;
+            var e = which == "added" ? nodeAdded : which == "acquired" ? trackingAcquired : trackingLost;
             if (e != null) Engine.Invoke(() => e(state));
         }
 
