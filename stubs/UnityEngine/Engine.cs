@@ -221,11 +221,11 @@ namespace UnityEngine
         internal static MethodInfo FindMethod(Type type, string name, int parameterCount = 0)
         {
             var key = (type, name + "/" + parameterCount);
-            if (methodCache.TryGetValue((type, key.Item2), out var m)) return m;
+            if (methodCache.TryGetValue(key, out var m)) return m;
             for (var t = type; t != null && m == null; t = t.BaseType)
                 m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                     .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == parameterCount);
-            methodCache[(type, key.Item2)] = m;
+            methodCache[key] = m;
             return m;
         }
 

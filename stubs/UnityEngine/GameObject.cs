@@ -38,7 +38,6 @@ namespace UnityEngine
         public bool activeInHierarchy => activeSelfValue && sceneData != null && sceneData.live &&
             (transform.parentTransform == null || transform.parentTransform.gameObject.activeInHierarchy);
         public Scene scene => sceneData == null ? default : new Scene(sceneData.handle);
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -94,22 +93,6 @@ namespace UnityEngine
             return default;
         }
 
-        /// <summary>An active object by name, or by "a/b" path from a scene root.</summary>
-        public static GameObject Find(string name)
-        {
-            if (name.Contains('/'))
-            {
-                var parts = name.TrimStart('/').Split('/', 2);
-                foreach (var root in Engine.LiveObjects().Where(g => g.transform.parentTransform == null && g.name == parts[0]))
-                {
-                    var t = root.transform.Find(parts[1]);
-                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-                }
-                return null;
-            }
-            return Engine.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
-        }
-
         public static GameObject FindGameObjectWithTag(string tag) => Engine.LiveObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
     }
 
@@ -123,7 +106,6 @@ namespace UnityEngine
         public string tag { get => owner.tag; set => owner.tag = value; }
         public bool CompareTag(string t) => owner.tag == t;
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public Component GetComponent(Type type) => owner.GetComponent(type);
         public T[] GetComponents<T>() => owner.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);

@@ -1,11 +1,6 @@
 // Stand-in for the Unity engine: UnityEngine.Object with Unity's null semantics, Destroy, Instantiate and Find.
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.CompilerServices;
-using UnityEngine.Events;
 
 namespace UnityEngine
 {
