@@ -1,13 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.XR;
 
 /// <summary>
-/// The host's input from stdin, one command a line: wait, click, type, key, pick, dump ('#' starts a comment).
+/// The host's input from stdin, one command a line: wait, click, type, key, pick, dump, mouse, axis, node ('#' starts a comment).
 /// </summary>
 public class HostCommands
 {
@@ -38,7 +40,9 @@ public class HostCommands
                 EngineHost.Run(float.Parse(arg, CultureInfo.InvariantCulture));
                 break;
             case "click":
-                Click(Find(arg));
+                var target = Find(arg);
+                if (target != null && !target.activeInHierarchy) output.WriteLine(arg + " is not shown");
+                else Click(target);
                 break;
             case "type":
                 var typeArgs = arg.Split(' ', 2);
@@ -57,11 +61,27 @@ public class HostCommands
             case "dump":
                 Dump(Find(arg));
                 break;
+            case "mouse":
+                var xy = Numbers(arg);
+                EngineHost.SetMousePosition(new Vector3(xy[0], xy[1], 0));
+                break;
+            case "axis":
+                int value = arg.LastIndexOf(' ');
+                EngineHost.SetAxis(arg.Substring(0, value), Numbers(arg.Substring(value))[0]);
+                break;
+            case "node":
+                var node = arg.Split(' ', 3);
+                var pose = Numbers(node[2]).Concat(new float[3]).ToArray();
+                EngineHost.SetNode(Enum.Parse<XRNode>(node[0], true), node[1] == "on", new Vector3(pose[0], pose[1], pose[2]), Quaternion.Euler(pose[3], pose[4], pose[5]));
+                break;
             default:
                 output.WriteLine("unknown command: " + parts[0]);
                 break;
         }
     }
+
+    private static float[] Numbers(string text) =>
+        text.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(n => float.Parse(n, CultureInfo.InvariantCulture)).ToArray();
 
     private GameObject Find(string path)
     {
@@ -97,15 +117,30 @@ public class HostCommands
         foreach (var t in go.GetComponentsInChildren<Transform>(true))
         {
             string text = t.GetComponent<TMP_Text>()?.text ?? t.GetComponent<Text>()?.text ?? t.GetComponent<TMP_InputField>()?.text ?? t.GetComponent<InputField>()?.text;
-            if (text == null) continue;
-            output.WriteLine(PathOf(t, go.transform) + (t.gameObject.activeInHierarchy ? "" : " (inactive)") + ": " + text.Replace("\n", "\\n"));
+            var sprite = t.GetComponent<Image>()?.sprite;
+            bool? on = t.GetComponent<Toggle>()?.isOn ?? t.GetComponent<VrUGuiToggle>()?.IsOn;
+            var shown = new[]
+            {
+                text?.Replace("\n", "\\n"), on == null ? null : on.Value ? "on" : "off",
+                t.GetComponent<Selectable>()?.interactable == false ? "not interactable" : null,
+                sprite == null ? null : "sprite " + sprite.rect.width + "x" + sprite.rect.height
+            };
+            foreach (var value in shown.Where(v => v != null))
+                output.WriteLine(PathOf(t, go.transform) + (t.gameObject.activeInHierarchy ? "" : " (inactive)") + ": " + value);
         }
     }
 
     private static string PathOf(Transform t, Transform top)
     {
-        string path = t.name;
-        while (t != top && t.parent != null) { t = t.parent; path = t.name + "/" + path; }
+        string path = Step(t);
+        while (t != top && t.parent != null) { t = t.parent; path = Step(t) + "/" + path; }
         return path;
+    }
+
+    /// <summary>The object's name, with [N] when siblings share it, as a PATH step takes it.</summary>
+    private static string Step(Transform t)
+    {
+        var same = t.parent == null ? new List<Transform>() : t.parent.Cast<Transform>().Where(c => c.name == t.name).ToList();
+        return same.Count > 1 ? t.name + "[" + (same.IndexOf(t) + 1) + "]" : t.name;
     }
 }

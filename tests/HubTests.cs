@@ -86,18 +86,25 @@ public class HubTests
     }
 
     [Fact]
-    public void DeleteRemovesTheSessionFilesAndTheEntry()
+    public void TheMiddleOfThreeSessionsIsShownPlayedAndDeletedWithItsFiles()
     {
         using var h = Harness.AtHub();
-        Sessions.Imported(h, "Gone", null, pictures: 1);
-        h.Run("click Hub/MainMenuRoot/Library", "wait 1");
-        HostCommands.Click(h.LibraryItem("Gone"));
-        h.Run("click Hub/SessionInfo/Delete", "wait 0.1");
-        Assert.Equal("Gone", h.Find<TextMeshProUGUI>("Hub/DeleteMenuRoot/DeleteInfo/Title").text);
+        foreach (var name in new[] { "One", "Two", "Three" }) Sessions.Imported(h, name, null, pictures: 1);
+        const string Middle = "click Hub/LibraryMenuRoot/List/Content/SessionItem(Clone)[3]";
+        h.Run("click Hub/MainMenuRoot/Library", "wait 1", Middle);
+        string gone = h.Find<TextMeshProUGUI>("Hub/SessionInfo/Title").text;
+        Assert.Equal(Listed(h)[2], gone);
+        h.Run("click Hub/SessionInfo/Play", "wait 2");
+        Assert.Equal(gone + ".mmmcore", Object.FindObjectOfType<CustomSession>().sessionfile);
+        Assert.NotNull(h.Find("SessionManager"));
+        TorradorSceneManager.GetInstance().TransitionTo("hub");
+        h.Run("wait 2", "click Hub/MainMenuRoot/Library", "wait 1", Middle, "click Hub/SessionInfo/Delete", "wait 0.1");
+        Assert.Equal(gone, h.Find<TextMeshProUGUI>("Hub/DeleteMenuRoot/DeleteInfo/Title").text);
         h.Run("click Hub/DeleteMenuRoot/DeleteInfo/Confirm", "wait 1");
-        Assert.False(File.Exists(Application.persistentDataPath + "/.v1Sessions/Gone.mmmcore"));
-        Assert.False(Directory.Exists(Application.persistentDataPath + "/.v1Sessions/Gone"));
-        Assert.Equal(new[] { "Breathe and Relax" }, Listed(h));
+        Assert.False(File.Exists(Application.persistentDataPath + "/.v1Sessions/" + gone + ".mmmcore"));
+        Assert.False(Directory.Exists(Application.persistentDataPath + "/.v1Sessions/" + gone));
+        Assert.Equal(3, Listed(h).Length);
+        Assert.DoesNotContain(gone, Listed(h));
     }
 
     [Fact]

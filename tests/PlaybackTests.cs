@@ -187,6 +187,8 @@ public class PlaybackTests
         Assert.False(h.Find("Menu/MenuCanvas/Realign").activeSelf);
         h.Run("click Menu/MenuCanvas/Lock/Toggle");
         Assert.Null(h.Find("Effects").transform.parent);
+        // The tap that ends the realign lands over the menu's Realign button.
+        EngineHost.SetMousePosition(h.Find("Menu/MenuCanvas/Realign").transform.position);
         h.Run("click Menu/MenuCanvas/Realign");
         Assert.True(h.Find("Menu/MenuCanvas/TapToSet").activeSelf);
         Assert.True(h.Find<ParticleSystem>("Player/Main Camera/Effects/Hook").isPlaying);

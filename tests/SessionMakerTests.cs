@@ -123,7 +123,7 @@ public class SessionMakerTests
         // Loaded first thing after the start, the session shows its audio file with the load itself.
         using var fresh = LoadFresh(h);
         Assert.Equal(("tone.wav", "1 minute, 5 seconds"), (Text(fresh, F + "Audio/Filename"), Text(fresh, F + "Audio/Length")));
-        fresh.Run("click " + F + "Audio/Clear", "wait 0.1");
+        fresh.Run("click " + F + "Tabs/Audio", "click " + F + "Audio/Clear", "wait 0.1");
         Assert.Equal(("- None -", ""), (Text(fresh, F + "Audio/Filename"), CurrentSessionModel.AudioFileName));
         Assert.Empty(Directory.GetFiles(fresh.DataPath + "/SessionMakerTemp"));
     }
@@ -171,7 +171,8 @@ public class SessionMakerTests
     public void NewSessionDropsThePreviousIconAndPictures()
     {
         using var h = Maker();
-        h.Run("pick " + Png(h, "icon.png", 3, 2), "click " + F + "General/Icon/Select", "pick " + Png(h, "a.png", 2, 2), "click " + F + "PictureSubliminals/Add");
+        h.Run("pick " + Png(h, "icon.png", 3, 2), "click " + F + "General/Icon/Select", "pick " + Png(h, "a.png", 2, 2),
+            "click " + F + "Tabs/PictureSubliminals", "click " + F + "PictureSubliminals/Add");
         h.Run("click Window/Ribbon/New", "wait 0.1");
         Assert.Null(CurrentSessionModel.SessionIcon);
         Assert.Empty(CurrentSessionModel.GetSublimPictures());
@@ -299,10 +300,10 @@ public class SessionMakerTests
         var spirals = h.Find<SpiralChooser>("Window").Spirals;
         var preview = h.Find<Image>(F + "Spiral/Preview");
         h.Run("click " + F + "Tabs/Spiral", "click " + F + "Spiral/Next", "click " + F + "Spiral/Next", "wait 0.1");
-        Assert.Equal("Vortex", CurrentSessionModel.HypnoticEffect);
+        Assert.Equal("Twister", CurrentSessionModel.HypnoticEffect);
         Assert.Same(spirals[1].image, preview.sprite);
         h.Run("click " + F + "Spiral/Previous", "click " + F + "Spiral/Previous", "wait 0.1");
-        Assert.Equal("Tunnel", SaveNewLoad(h).core.HypnoticEffect);
+        Assert.Equal("Vortex", SaveNewLoad(h).core.HypnoticEffect);
         Assert.Same(spirals[2].image, preview.sprite);
     }
 

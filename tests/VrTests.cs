@@ -102,6 +102,7 @@ public class VrTests
     public void ArrowKeysSelectTheNearestElementWrapAndScrollTheList()
     {
         using var h = Harness.AtHub();
+        foreach (var name in new[] { "A", "B" }) Sessions.Imported(h, name, null);
         var gaze = Object.FindObjectOfType<Staredown>();
         Mouse(400, 1000);
         string Key(string key) { h.Run("key " + key); return Selected(gaze); }
@@ -125,6 +126,8 @@ public class VrTests
         Assert.Equal(0.875f, scroll.verticalNormalizedPosition, 3);
         Assert.Equal("SessionItem(Clone)", Key("DownArrow"));
         Assert.Equal(1f, scroll.verticalNormalizedPosition);
+        Key("DownArrow");
+        Assert.Same(h.Find("Hub/LibraryMenuRoot/List/Content/SessionItem(Clone)[2]"), ((Component)gaze.Get("currentVrGuiObject")).gameObject);
     }
 
     [Fact]

@@ -96,6 +96,7 @@ public static partial class PlayerScenes
 
         var list = Build.Ui("List", library.transform, 0, 0, 600, 400).AddComponent<SessionListHandler>();
         list.ScrollviewContentRoot = Build.Ui("Content", list.transform, 0, 0, 600, 800).transform;
+        list.ScrollviewContentRoot.gameObject.AddComponent<VerticalLayoutGroup>();
         list.Set("Spinner", Build.Ui("Spinner", list.transform));
         var scroll = list.gameObject.AddComponent<ScrollRect>();
         scroll.content = (RectTransform)list.ScrollviewContentRoot;
@@ -131,6 +132,7 @@ public static partial class PlayerScenes
         browser.OpenResultStatus = Text("Status", browser.transform, "", 0, 400);
         browser.NoPermissionText = Text("NoPermission", browser.transform, "No permission to read the documents folder.", 0, 350);
         browser.ScrollviewContentRoot = Build.Ui("Content", browser.transform, 0, 0, 600, 800).transform;
+        browser.ScrollviewContentRoot.gameObject.AddComponent<VerticalLayoutGroup>();
         var file = Build.Ui("FileItem", import.transform, 0, 0, 600, 60, active: false);
         var importable = file.AddComponent<ImportableFileButton>().Set("Name", Text("Name", file.transform)).Set("Status", Text("Status", file.transform));
         foreach (var state in new[] { "ImportSuccess", "ImportOngoing", "AlreadyPresent", "UpdatePossible", "NewFile", "ImportFailed" })

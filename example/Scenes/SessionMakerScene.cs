@@ -147,7 +147,7 @@ public static class SessionMakerScene
         // Spiral: the chooser listens with the window, its preview and buttons sit on the tab.
         var spiral = tabRoots[6];
         var none = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero);
-        spirals.Spirals = System.Array.ConvertAll(new[] { "Classic", "Vortex", "Tunnel" },
+        spirals.Spirals = System.Array.ConvertAll(PlayerScenes.SpiralNames,
             n => new SpiralChooser.SpiralPrefab { name = n, image = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero) });
         var spiralPreview = Go("Preview", spiral).AddComponent<Image>();
         spiralPreview.sprite = none;

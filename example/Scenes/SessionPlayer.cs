@@ -35,6 +35,7 @@ public static partial class PlayerScenes
         menuManager.MenuGameObject = canvas;
         menuManager.Set("LockSpiralToHeadToggle", Toggle("Toggle", Build.Ui("Lock", canvas.transform, 0, 100).transform, 0, 0, v => menuManager.UpdateLock()))
             .Set("RealignButton", realign).Set("TapToSetText", Text("TapToSet", canvas.transform, "Tap to set the spiral").gameObject);
+        canvas.transform.Find("TapToSet").gameObject.SetActive(false);
     }
 
     /// <summary>The hub's built-in entry: a hard-coded session with the built-in script and pictures; any input ends it.</summary>

@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace CurvedUI
 {
-    /// <summary>A rect holds a point when the point lies within sizeDelta (times scale) around the rect's position.</summary>
+    /// <summary>A rect holds a point when the point lies within sizeDelta (times scale) around the rect's position; what lies under a CanvasGroup that does not block raycasts is not hit.</summary>
     public class CurvedUIRaycaster : MonoBehaviour
     {
         /// <summary>Screen positions are read in the canvas's own plane, one unit a pixel; topmost (last drawn) first.</summary>
@@ -25,13 +25,21 @@ namespace CurvedUI
             var hits = new List<GameObject>();
             foreach (var rt in GetComponentsInChildren<RectTransform>())
             {
-                if (rt == transform) continue;
+                if (rt == transform || !BlocksRaycasts(rt)) continue;
                 var p = transform.InverseTransformPoint(rt.position);
                 var size = Vector3.Scale(rt.sizeDelta, Div(rt.lossyScale, transform.lossyScale));
                 if (Mathf.Abs(local.x - p.x) <= size.x / 2 && Mathf.Abs(local.y - p.y) <= size.y / 2) hits.Add(rt.gameObject);
             }
             hits.Reverse();
             return hits;
+        }
+
+        /// <summary>No CanvasGroup above it has blocksRaycasts off.</summary>
+        private static bool BlocksRaycasts(Transform t)
+        {
+            for (; t != null; t = t.parent)
+                if (t.GetComponent<CanvasGroup>() is CanvasGroup group && !group.blocksRaycasts) return false;
+            return true;
         }
 
         private static Vector3 Div(Vector3 a, Vector3 b) => new Vector3(a.x / b.x, a.y / b.y, a.z / b.z);

@@ -35,7 +35,7 @@ public class FileTransferServer : MonoBehaviour
     private TcpListener fileListener;
     private readonly ConcurrentQueue<string> answers = new ConcurrentQueue<string>();
     private readonly List<string> servers = new List<string>();
-    private CancellationTokenSource download;
+    private CancellationTokenSource download, askingStop;
     private volatile Transfer current;
     private Transfer shown;
     private int shownFrame;
@@ -74,17 +74,21 @@ public class FileTransferServer : MonoBehaviour
     public void CheckServerStatus(string ip)
     {
         servers.Clear();
+        // The replaced socket's listening ends quietly: it is cancelled before the socket goes.
+        askingStop?.Cancel();
         asking?.Dispose();
+        askingStop = CancellationTokenSource.CreateLinkedTokenSource(running.Token);
+        CancellationToken stop = askingStop.Token;
         UdpClient socket = asking = new UdpClient(0) { EnableBroadcast = true };
         socket.Send(Encoding.ASCII.GetBytes(Ask + id), new IPEndPoint(IPAddress.Parse(ip), remotePort));
         Background(async () =>
         {
             while (true)
             {
-                UdpReceiveResult result = await socket.ReceiveAsync();
+                UdpReceiveResult result = await socket.ReceiveAsync(stop);
                 if (result.Buffer.AsSpan().SequenceEqual(Answer)) answers.Enqueue(result.RemoteEndPoint.ToString());
             }
-        }, running.Token);
+        }, stop);
     }
 
     public List<string> GetServerList() => servers;

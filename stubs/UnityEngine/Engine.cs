@@ -255,6 +255,7 @@ namespace UnityEngine
             Time.frameCount++;
             ProcessSceneOps();
             RunStarts();
+            XR.InputTracking.MoveCameras();
             fixedAccumulator += dt;
             while (fixedAccumulator >= Time.fixedDeltaTime)
             {

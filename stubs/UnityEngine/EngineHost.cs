@@ -1,6 +1,10 @@
 // Stand-in for the Unity engine: the host's side (settings, scenes, frames, input, devices, dialog answers).
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
 using UnityEngine.SceneManagement;
 using UnityEngine.XR;
 
@@ -34,6 +38,7 @@ namespace UnityEngine
             PlayerPrefs.Forget();
             dialogAnswers.Clear();
             Engine.sceneBuilders.Clear();
+            RealTime = false;
         }
 
         public static void Configure(string productName, string version, string companyName)
@@ -53,26 +58,39 @@ namespace UnityEngine
             return obj;
         }
 
-        /// <summary>An object by its path from a scene root, active or not.</summary>
-        public static GameObject FindAny(string path)
+        /// <summary>An object by its path from a scene root, active or not; a step NAME[N] takes the N-th object of that name.</summary>
+        public static GameObject FindAny(string path) =>
+            Find(Engine.LiveObjects().Where(g => g.transform.parentTransform == null).Select(g => g.transform), path.Trim('/').Split('/'), 0)?.gameObject;
+
+        private static Transform Find(IEnumerable<Transform> candidates, string[] steps, int i)
         {
-            var parts = path.Trim('/').Split('/', 2);
-            foreach (var root in Engine.LiveObjects())
+            var step = Regex.Match(steps[i], @"^(.*)\[(\d+)\]$");
+            var named = candidates.Where(t => Object.Alive(t) && t.name == (step.Success ? step.Groups[1].Value : steps[i]));
+            if (step.Success) named = named.Skip(int.Parse(step.Groups[2].Value) - 1).Take(1);
+            foreach (var t in named)
             {
-                if (root.transform.parentTransform != null || root.name != parts[0]) continue;
-                if (parts.Length == 1) return root;
-                var t = root.transform.Find(parts[1]);
-                if (t != null) return t.gameObject;
+                var found = i == steps.Length - 1 ? t : Find(t.children, steps, i + 1);
+                if (found != null) return found;
             }
             return null;
         }
 
         public static void Step(float dt = 1f / 60f) => Engine.Step(dt);
 
+        /// <summary>Frames of dt for that long; in real time each frame waits for the clock.</summary>
         public static void Run(float seconds, float dt = 1f / 60f)
         {
-            for (float t = 0; t < seconds - dt / 2 && !QuitRequested; t += dt) Engine.Step(dt);
+            var clock = Stopwatch.StartNew();
+            for (float t = 0; t < seconds - dt / 2 && !QuitRequested; t += dt)
+            {
+                Engine.Step(dt);
+                var ahead = TimeSpan.FromSeconds(t + dt) - clock.Elapsed;
+                if (RealTime && ahead > TimeSpan.Zero) Thread.Sleep(ahead);
+            }
         }
+
+        /// <summary>Run paces its frames to the clock, as the engine does; Reset turns it off.</summary>
+        public static bool RealTime { get; set; }
 
         public static bool QuitRequested => Engine.quitRequested;
 

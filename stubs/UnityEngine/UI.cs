@@ -92,4 +92,19 @@ namespace UnityEngine.UI
     }
 
     public class Dropdown : Selectable { }
+
+    /// <summary>Places its active children one under another, the first at its own origin, each frame.</summary>
+    public class VerticalLayoutGroup : MonoBehaviour
+    {
+        private void LateUpdate()
+        {
+            float y = 0;
+            foreach (Transform child in transform)
+            {
+                if (!child.gameObject.activeSelf) continue;
+                child.localPosition = new Vector3(child.localPosition.x, y, child.localPosition.z);
+                y -= child is RectTransform rt ? rt.sizeDelta.y : 0;
+            }
+        }
+    }
 }

@@ -58,6 +58,19 @@ namespace UnityEngine.XR
             if (e != null) Engine.Invoke(() => e(state));
         }
 
+        /// <summary>With XR on, each camera that renders to both eyes takes the tracked CenterEye's pose, as Unity moves it.</summary>
+        internal static void MoveCameras()
+        {
+            int i = states.FindIndex(s => s.nodeType == XRNode.CenterEye && s.tracked);
+            if (!XRSettings.enabled || i < 0) return;
+            foreach (Camera camera in Engine.FindObjects(typeof(Camera)))
+            {
+                if (!camera.enabled || camera.stereoTargetEye != StereoTargetEyeMask.Both) continue;
+                camera.transform.localPosition = states[i].position;
+                camera.transform.localRotation = states[i].rotation;
+            }
+        }
+
         internal static void Clear()
         {
             states.Clear();
