@@ -75,11 +75,13 @@ public class SessionIconViewModel : DatabindingViewModelBehavior
     }
 
     /// <summary>
-    /// Only the icon key is resent here; the clear button state is pushed by its own setter.
+    /// Resends both keys, so a view that registers after the values were set gets the clear
+    /// button state too.
     /// </summary>
     public override void UpdateAllValues()
     {
         UpdateValue(KEY_SESSIONICON, SessionIcon);
+        UpdateValue(KEY_CLEARBUTTON_INTERACTABLE, ClearButtonInteractable);
     }
 
 

@@ -116,6 +116,7 @@ public class TextScriptViewModel : MonoBehaviour
         if (string.IsNullOrEmpty(input))
         {
             LengthInfo = textLengthEmpty;
+            if (!string.IsNullOrEmpty(CurrentSessionModel.TextScript)) CurrentSessionModel.TextScript = input;
             return;
         }
         
@@ -220,7 +221,8 @@ public class TextScriptViewModel : MonoBehaviour
 
         lastLength = totalLength;
 
-        // The script is written to the session only after it parses without error.
+        // The script is written to the session only after it parses without error, or above when
+        // it empties the session's script.
         CurrentSessionModel.TextScript = ScriptingInput;
     }
 

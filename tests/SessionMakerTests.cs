@@ -98,6 +98,9 @@ public class SessionMakerTests
         h.Run("type " + F + "General/Description Deep", "click Window/Ribbon/Save", "wait 0.1");
         Assert.Equal("Deep", Read(h.DataPath + "/X.torrador").Item1.Description);
         Assert.False(Interactable(h, "Window/Ribbon/Save"));
+        // New forgets the loaded file: Save asks for one, as Save As does, and X stays as it was.
+        h.Run("click Window/Ribbon/New", "wait 0.1", "type " + F + "General/Name Other", "pick " + h.DataPath + "/Y.torrador", "click Window/Ribbon/Save", "wait 0.1");
+        Assert.Equal(("Calm", "Other"), (Read(h.DataPath + "/X.torrador").Item1.Name, Read(h.DataPath + "/Y.torrador").Item1.Name));
     }
 
     [Fact]
@@ -141,10 +144,15 @@ public class SessionMakerTests
         var stored = new Texture2D(1, 1);
         Assert.True(core.ContainsIconPng && stored.LoadImage(core.IconData) && stored.width == 3);
         Assert.Equal(3, icon.sprite.texture.width);
-        h.Run("click " + F + "General/Icon/Clear", "wait 0.1");
-        Assert.Null(icon.sprite);
-        Assert.False(Interactable(h, F + "General/Icon/Clear"));
-        Assert.True(h.Find(F + "General/Icon/Select/Caption").activeSelf);
+        // Loaded first thing after the start, the icon can be cleared at once.
+        using var fresh = LoadFresh(h);
+        fresh.Run("wait 0.1");
+        Assert.True(Interactable(fresh, F + "General/Icon/Clear"));
+        Assert.False(fresh.Find(F + "General/Icon/Select/Caption").activeSelf);
+        fresh.Run("click " + F + "General/Icon/Clear", "wait 0.1");
+        Assert.Null(fresh.Find<Image>(F + "General/Icon").sprite);
+        Assert.False(Interactable(fresh, F + "General/Icon/Clear"));
+        Assert.True(fresh.Find(F + "General/Icon/Select/Caption").activeSelf);
     }
 
     [Fact]
@@ -234,6 +242,10 @@ public class SessionMakerTests
         Assert.Equal(("0 | 2 | Hello\n2.5 | 63 | World", "Length of Script: 1 minute and 5 seconds"), (Text(fresh, S + "Input"), Text(fresh, S + "Length")));
         fresh.Run("click " + S + "AutoAdd", "wait 0.1", "type " + S + "Input 0 | 2 | Hello\\n", "wait 0.1");
         Assert.Equal("0 | 2 | Hello\n2 | ", Text(fresh, S + "Input"));
+        // An emptied script leaves the session.
+        fresh.Run("type " + S + "Input", "wait 0.1");
+        Assert.Equal(("Text is empty, feature is unused.", ""), (Text(fresh, S + "Length"), Text(fresh, "Window/Summary/Root/Length")));
+        Assert.Empty(SaveNewLoad(fresh).core.textScript);
     }
 
     [Fact]

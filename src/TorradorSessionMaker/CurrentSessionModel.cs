@@ -27,6 +27,8 @@ namespace TorradorSessionMaker {
         private static List<Sprite> _sessionSubliminalPictures;
         private static Texture2D _texture;
 
+        public static bool HasSessionPath => _currentSessionPath != null;
+
         public static bool IsLooping {
             get {
                 return _currentSession.IsLooping;
@@ -140,15 +142,16 @@ namespace TorradorSessionMaker {
             }
         }
         /// <summary>
-        /// The temp folder is reset first, and the icon and picture list with it, so nothing from
-        /// the previous session carries over. SessionLoadedEvent is posted instead of an update,
-        /// so the unsaved flag is left as it was.
+        /// The temp folder is reset first, and the icon, picture list and file path with it, so
+        /// nothing from the previous session carries over. SessionLoadedEvent is posted instead of
+        /// an update, so the unsaved flag is left as it was.
         /// </summary>
         public static void Reinitialize() {
             SessionFileHandler.ResetTempFolder();
             _currentSession = new Session_1_1();
             _currentSession.Name = "NewSession1";
             _sessionIcon = null;
+            _currentSessionPath = null;
             ReloadAllPicturesForSession();
             EventBus.Instance.PostEvent(new SessionLoadedEvent());
         }

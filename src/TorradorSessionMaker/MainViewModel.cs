@@ -55,8 +55,13 @@ namespace TorradorSessionMaker {
         }
 
         public void OnButtonSaveSession() {
-            // Writes to the path of the last loaded or saved-as session.
-            CurrentSessionModel.SaveSessionFile();
+            // Writes to the path of the last loaded or saved-as session; without one it asks, as
+            // Save As does.
+            if (CurrentSessionModel.HasSessionPath) {
+                CurrentSessionModel.SaveSessionFile();
+            } else {
+                mainView.SaveSessionSelection();
+            }
         }
 
         public void OnButtonSaveAs() {
