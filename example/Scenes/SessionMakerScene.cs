@@ -159,8 +159,7 @@ public static class SessionMakerScene
         var server = Go("TORRADORServer", null).AddComponent<TORRADORServer>();
         server.fileTransferServer = Go("FileTransferServer", server.gameObject, false).AddComponent<FileTransferServer>();
         server.broadcastIP = "127.0.0.1";
-        // The maker serves its own folder on 47111 and asks the player at 47112, so both run on one machine.
-        server.fileTransferServer.servedFolder = System.IO.Directory.CreateDirectory(Application.persistentDataPath + "/transfer").FullName;
+        // The maker serves its data folder on 47111 and asks the player at 47112, so both run on one machine.
         server.fileTransferServer.listenPort = 47111;
         server.fileTransferServer.remotePort = 47112;
         main.Set("torradorServer", server);

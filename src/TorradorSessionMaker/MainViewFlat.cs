@@ -46,7 +46,7 @@ namespace TorradorSessionMaker {
         /// Offers the session to a player on the local network through the transfer server.
         /// </summary>
         public void OnButtonTransfer() {
-            mainViewModel.OnButtonTransfer(torradorServer.fileTransferServer.ServedFolder + "/TransmittableSession.torrador");
+            mainViewModel.OnButtonTransfer(Application.persistentDataPath + "/TransmittableSession.torrador");
             torradorServer.SearchForClient(this);
         }
 

@@ -11,16 +11,12 @@ using System.Threading.Tasks;
 using UnityEngine;
 
 /// <summary>
-/// Enabled, it answers status requests (UDP) and serves the files of its folder (TCP), both on
+/// Enabled, it answers status requests (UDP) and serves the files of Application.persistentDataPath (TCP), both on
 /// listenPort; other servers are asked at remotePort. The sockets are worked on pool threads; what
 /// the scripts read (server list, current file, progress) changes only on the main loop.
 /// </summary>
 public class FileTransferServer : MonoBehaviour
 {
-    /// <summary>The folder this server serves; Application.persistentDataPath when empty.</summary>
-    public string servedFolder = "";
-    public string ServedFolder => string.IsNullOrEmpty(servedFolder) ? Application.persistentDataPath : servedFolder;
-
     /// <summary>The port this server listens on.</summary>
     public int listenPort = 47111;
 
@@ -45,7 +41,7 @@ public class FileTransferServer : MonoBehaviour
     private void OnEnable()
     {
         CancellationToken stop = running.Token;
-        string folder = ServedFolder;
+        string folder = Application.persistentDataPath;
         fileListener = new TcpListener(IPAddress.Any, listenPort);
         fileListener.Start();
         statusSocket = new UdpClient(new IPEndPoint(IPAddress.Any, listenPort));
