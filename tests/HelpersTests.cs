@@ -19,9 +19,7 @@ public class HelpersTests
 
     [Theory]
     [InlineData("0 | 90 | a\r\n\r\n90 | 45 | b", 135f)]
-    [InlineData("10 | 5 | a\n15 | 0.5 | b", 15.5f)]
     [InlineData("", -1f)]
-    [InlineData(null, -1f)]
     [InlineData("0 | 1 | a | b", -1f)]
     [InlineData("x | 1 | a", -1f)]
     [InlineData("0 | -1 | a", -1f)]

@@ -1,9 +1,12 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using MNF;
 using MySql.Data.MySqlClient;
+using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -28,10 +31,10 @@ public class ServerTests : IDisposable
         using (var client = Connect<LoginServerSession>(port))
         {
             var stream = client.GetStream();
-            TcpHelper.WritePacket(stream, (int)ENUM_CS_.CS_REGIST, new PACK_CS_REGIST { id = id, pwd = "secret" });
-            TcpHelper.WritePacket(stream, (int)ENUM_CS_.CS_LOGIN, new PACK_CS_LOGIN { id = id, pwd = "secret" });
-            TcpHelper.WritePacket(stream, (int)ENUM_CS_.CS_LOGIN, new PACK_CS_LOGIN { id = id, pwd = "wrong" });
-            TcpHelper.WritePacket(stream, (int)ENUM_CS_.CS_REGIST, new PACK_CS_REGIST { id = id, pwd = "other" });
+            WritePacket(stream, (int)ENUM_CS_.CS_REGIST, new PACK_CS_REGIST { id = id, pwd = "secret" });
+            WritePacket(stream, (int)ENUM_CS_.CS_LOGIN, new PACK_CS_LOGIN { id = id, pwd = "secret" });
+            WritePacket(stream, (int)ENUM_CS_.CS_LOGIN, new PACK_CS_LOGIN { id = id, pwd = "wrong" });
+            WritePacket(stream, (int)ENUM_CS_.CS_REGIST, new PACK_CS_REGIST { id = id, pwd = "other" });
         }
         WaitFor(() => TcpHelper.Instance.GetClientSessions<LoginServerSession>().Count == 0);
         TcpHelper.Instance.Stop();
@@ -91,6 +94,17 @@ public class ServerTests : IDisposable
         Assert.Contains("LOG_TYPE_NORMAL : 7000\n", log);
         Assert.Contains("LOG_TYPE_NORMAL : Set Nickname : {nick}\n", log);
         Assert.Equal("{nick} : hello there", chat.InputChatMessage);
+    }
+
+    /// <summary>Writes one packet as a client sends it: the body's length and the message id, then the JSON body.</summary>
+    private static void WritePacket(Stream stream, int id, object message)
+    {
+        byte[] body = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(message));
+        var writer = new BinaryWriter(stream);
+        writer.Write(body.Length);
+        writer.Write(id);
+        writer.Write(body);
+        writer.Flush();
     }
 
     private static int FreePort()

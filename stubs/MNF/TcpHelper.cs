@@ -8,7 +8,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
-using Newtonsoft.Json;
 
 namespace MNF
 {
@@ -48,17 +47,6 @@ namespace MNF
             }
             LogManager.Instance.Write("StartAccept : {0}:{1} {2}", address, port, typeof(TSession));
             return true;
-        }
-
-        /// <summary>Host side: writes one packet to a stream as a client sends it.</summary>
-        public static void WritePacket(Stream stream, int id, object message)
-        {
-            byte[] body = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(message));
-            var writer = new BinaryWriter(stream);
-            writer.Write(body.Length);
-            writer.Write(id);
-            writer.Write(body);
-            writer.Flush();
         }
 
         public void AddClientSession<T>(int key, T session) where T : SessionBase => SessionsOf<T>()[key] = session;

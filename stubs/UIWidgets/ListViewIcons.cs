@@ -17,10 +17,7 @@ namespace UIWidgets
         public string Name;
     }
 
-    public class ListViewItem : MonoBehaviour
-    {
-        public int Index;
-    }
+    public class ListViewItem : MonoBehaviour { }
 
     [Serializable] public class ListViewBaseEvent : UnityEvent<int, ListViewItem> { }
 
@@ -52,8 +49,7 @@ namespace UIWidgets
             {
                 var go = new GameObject("Item" + i, typeof(RectTransform));
                 go.transform.SetParent(transform, false);
-                var item = go.AddComponent<ListViewItem>();
-                item.Index = i;
+                go.AddComponent<ListViewItem>();
                 go.AddComponent<Text>().text = dataSource[i].Name;
                 int index = i;
                 go.AddComponent<Button>().onClick.AddListener(() => Select(index));

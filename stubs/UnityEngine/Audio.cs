@@ -47,9 +47,7 @@ namespace UnityEngine
 
         public bool isDone => task.IsCompleted;
         public override bool keepWaiting => !isDone;
-        public string error => task.IsFaulted ? task.Exception?.GetBaseException().Message : null;
         public byte[] bytes => task.IsCompletedSuccessfully ? task.Result : new byte[0];
-        public string text => System.Text.Encoding.UTF8.GetString(bytes);
 
         public AudioClip GetAudioClip(bool threeD)
         {
