@@ -154,10 +154,12 @@ public class VrTests
         Assert.False(v.Find("DesktopBar").activeSelf);
         Assert.Equal(UnityStandardAssets.Water.Water.WaterMode.Reflective, Object.FindObjectOfType<UnityStandardAssets.Water.Water>().waterMode);
         Assert.Equal("Main Camera", gaze.transform.parent.name);
-        EngineHost.SetNode(XRNode.RightHand, true, new Vector3(0.3f, 1, 0.2f), Quaternion.identity);
+        EngineHost.SetNode(XRNode.RightHand, true, new Vector3(960, 740, -100), Quaternion.identity);
         v.Run("wait 0.1");
         Assert.True(v.Find("VrManager/RightHand/FallbackRemoteRoot").activeSelf);
         Assert.Equal("RightHand", gaze.transform.parent.name);
+        v.Run("axis Oculus_TriggerRight 1", "wait 0.1", "axis Oculus_TriggerRight 0", "wait 0.1");
+        Assert.True(v.Find("Hub/LibraryMenuRoot").activeSelf);
         EngineHost.SetNode(XRNode.LeftHand, true, new Vector3(-0.3f, 1, 0.2f), Quaternion.identity);
         v.Run("wait 0.1");
         Assert.Equal("RightHand", gaze.transform.parent.name);

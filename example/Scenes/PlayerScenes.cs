@@ -1,6 +1,7 @@
 using CurvedUI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.SpatialTracking;
 using UnityEngine.UI;
 
 /// <summary>
@@ -52,6 +53,7 @@ public static partial class PlayerScenes
         VrHandRepresentation Hand(string name)
         {
             var hand = Build.Go(name, vr.transform).AddComponent<VrHandRepresentation>();
+            hand.gameObject.AddComponent<TrackedPoseDriver>().poseSource = name == "LeftHand" ? TrackedPoseDriver.TrackedPose.LeftPose : TrackedPoseDriver.TrackedPose.RightPose;
             foreach (var root in new[] { "OculusGoRemoteRoot", "GearVrRemoteRoot", "DaydreamRemoteRoot", "FallbackRemoteRoot" })
                 hand.Set(root, Build.Go(root, hand.transform, active: false));
             return hand;

@@ -79,6 +79,28 @@ namespace UnityEngine.XR
     }
 }
 
+namespace UnityEngine.SpatialTracking
+{
+    using UnityEngine.XR;
+
+    /// <summary>While a headset is on, moves its object to the tracked pose of its source each frame.</summary>
+    public class TrackedPoseDriver : MonoBehaviour
+    {
+        public enum TrackedPose { LeftPose = 4, RightPose = 5 }
+
+        public TrackedPose poseSource { get; set; }
+
+        private void Update()
+        {
+            var node = poseSource == TrackedPose.LeftPose ? XRNode.LeftHand : XRNode.RightHand;
+            int i = InputTracking.states.FindIndex(s => s.nodeType == node && s.tracked);
+            if (!XRSettings.enabled || i < 0) return;
+            transform.localPosition = InputTracking.states[i].position;
+            transform.localRotation = InputTracking.states[i].rotation;
+        }
+    }
+}
+
 namespace UnityEngine.Analytics
 {
     public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled }
