@@ -61,14 +61,17 @@ namespace UnityEngine.XR
         /// <summary>With XR on, each camera that renders to both eyes takes the tracked CenterEye's pose, as Unity moves it.</summary>
         internal static void MoveCameras()
         {
-            int i = states.FindIndex(s => s.nodeType == XRNode.CenterEye && s.tracked);
-            if (!XRSettings.enabled || i < 0) return;
             foreach (Camera camera in Engine.FindObjects(typeof(Camera)))
-            {
-                if (!camera.enabled || camera.stereoTargetEye != StereoTargetEyeMask.Both) continue;
-                camera.transform.localPosition = states[i].position;
-                camera.transform.localRotation = states[i].rotation;
-            }
+                if (camera.enabled && camera.stereoTargetEye == StereoTargetEyeMask.Both) Follow(XRNode.CenterEye, camera.transform);
+        }
+
+        /// <summary>With XR on, gives the transform the node's tracked pose.</summary>
+        internal static void Follow(XRNode node, Transform transform)
+        {
+            int i = states.FindIndex(s => s.nodeType == node && s.tracked);
+            if (!XRSettings.enabled || i < 0) return;
+            transform.localPosition = states[i].position;
+            transform.localRotation = states[i].rotation;
         }
 
         internal static void Clear()
@@ -92,11 +95,7 @@ namespace UnityEngine.SpatialTracking
 
         private void Update()
         {
-            var node = poseSource == TrackedPose.LeftPose ? XRNode.LeftHand : XRNode.RightHand;
-            int i = InputTracking.states.FindIndex(s => s.nodeType == node && s.tracked);
-            if (!XRSettings.enabled || i < 0) return;
-            transform.localPosition = InputTracking.states[i].position;
-            transform.localRotation = InputTracking.states[i].rotation;
+            InputTracking.Follow(poseSource == TrackedPose.LeftPose ? XRNode.LeftHand : XRNode.RightHand, transform);
         }
     }
 }
