@@ -53,6 +53,11 @@ public class GeneralManager : MonoBehaviour
             {
                 yield return null;  //just wait here for the file to come in
             }
+            //a failed download keeps the legal text stored before
+            if (!string.IsNullOrEmpty(www.error))
+            {
+                yield break;
+            }
             //when there, save it to file
             File.WriteAllBytes(Application.persistentDataPath + "/legal.txt", www.bytes);
             //update the legal UI text in the options menu if currently showing

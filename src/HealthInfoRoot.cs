@@ -20,16 +20,17 @@ public class HealthInfoRoot : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        GeneralManager manager = FindObjectOfType<GeneralManager>();
-        // A GeneralManager must exist in the scene, or this throws. The first visit shows the
-        // warning with a locked OK button. Later visits show the settings view with Back.
-        if (manager.HasShownWarningThisSession) {
+        // A scene's fresh copy of GeneralManager lives until the end of this frame, so every copy is
+        // asked and told. The first visit shows the warning with a locked OK button. Later visits show
+        // the settings view with Back.
+        GeneralManager[] managers = FindObjectsOfType<GeneralManager>();
+        if (System.Array.Exists(managers, manager => manager.HasShownWarningThisSession)) {
             SetupScreenForSettings();
         } else {
             SetupScreenForWarningSplash();
         }
         // Set after choosing the layout, so only the first Start of a session sees false.
-        manager.HasShownWarningThisSession = true;
+        foreach (GeneralManager manager in managers) manager.HasShownWarningThisSession = true;
     }
 
     private void SetupScreenForSettings() {

@@ -24,7 +24,9 @@ public class HubMenuManager : MonoBehaviour
         // The warning appears only if it was not shown this session and the preference is greater
         // than 0. A missing preference defaults to 1, which shows it.
         if (
-            !FindObjectOfType<GeneralManager>().HasShownWarningThisSession
+            // A scene's fresh copy of GeneralManager lives until the end of this frame, so any copy may
+            // hold the flag.
+            !System.Array.Exists(FindObjectsOfType<GeneralManager>(), manager => manager.HasShownWarningThisSession)
             && PlayerPrefs.GetInt(SettingsUiManager.startWithWarningPrefString, 1) > 0
         )
         {

@@ -30,16 +30,21 @@ public class ScreenFader : MonoBehaviour
 
     private Action onFadedAction;
 
+    // A new fade stops the running one, whose completion would otherwise fire the new callback early.
+    private Tween fadeTween;
+
     public void FadeOut(float fadeTime, System.Action onFaded = null)
     {
         onFadedAction = onFaded;
-        DOTween.ToAlpha(() => Image.color, color => Image.color = color, 1, fadeTime).OnComplete(FireOnFaded);
+        fadeTween.Kill();
+        fadeTween = DOTween.ToAlpha(() => Image.color, color => Image.color = color, 1, fadeTime).OnComplete(FireOnFaded);
     }
 
     public void FadeIn(float fadeTime, System.Action onFaded = null)
     {
         onFadedAction = onFaded;
-        DOTween.ToAlpha(() => Image.color, color => Image.color = color, 0, fadeTime).OnComplete(FireOnFaded);
+        fadeTween.Kill();
+        fadeTween = DOTween.ToAlpha(() => Image.color, color => Image.color = color, 0, fadeTime).OnComplete(FireOnFaded);
     }
 
     public void ShowLoadingSpinner()

@@ -40,7 +40,11 @@ public class SessionDeleteInfoPresenter : MonoBehaviour
 
         string path = Application.persistentDataPath + "/.v1Sessions";
 
-        if (!Directory.Exists(path)) return;
+        if (!Directory.Exists(path))
+        {
+            OnDeleteFinished.Invoke();
+            return;
+        }
 
         string filepath = path + "/" + filename;
         string folderpath = path + "/" + Path.GetFileNameWithoutExtension(filepath);

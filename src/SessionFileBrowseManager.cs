@@ -51,6 +51,8 @@ public class SessionFileBrowseManager : MonoBehaviour
 
     public void Reload()
     {
+        // A listing still adding buttons would add them after the new list's clear.
+        StopAllCoroutines();
         this.ScanFiles();
         StartCoroutine(ListFiles());
     }

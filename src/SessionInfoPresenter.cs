@@ -85,8 +85,8 @@ public class SessionInfoPresenter : MonoBehaviour
         string filepath = path + "/" + name;
         string folderpath = path + "/" + Path.GetFileNameWithoutExtension(filepath) + "/";
 
-        BinaryFormatter bf = new BinaryFormatter();
-        FileStream stream = File.Open(filepath, FileMode.Open);
+        BinaryFormatter bf = new BinaryFormatter { Binder = new SessionFileBinder() };
+        using FileStream stream = File.Open(filepath, FileMode.Open);
 
         Session sessionData = (Session)bf.Deserialize(stream);
 

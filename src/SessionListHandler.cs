@@ -90,7 +90,7 @@ public class SessionListHandler : MonoBehaviour
                     string filepath = newFolder + "/" + curPath;
                     try
                     {
-                        BinaryFormatter bf = new BinaryFormatter();
+                        BinaryFormatter bf = new BinaryFormatter { Binder = new SessionFileBinder() };
                         var file = File.Open(filepath, FileMode.Open);
 
                         //owse to be able to read notes also made in alpha1
@@ -120,6 +120,7 @@ public class SessionListHandler : MonoBehaviour
                             {
                                 file.Position = 0;
                                 Session_1_1 converted = ((Session_1_1_Alpha1)new BinaryFormatter() { Binder = new typeconvertor() }.Deserialize(file)).getFixedSession();
+                                file.SetLength(0);
                                 bf.Serialize(file, converted.getSessionCore());
                                 bf.Serialize(file, converted.getAddedndumV1());
                                 file.Position = 0;
@@ -146,19 +147,19 @@ public class SessionListHandler : MonoBehaviour
                         sessiondescr.Description = data.Description;
                         sessiondescr.filename = curPath;
                         sessiondescr.Icon = LoadIconFromSession(data.getSessionCore());
-                        if (data.Audiolength <= 0 && data.mindSyncSettings.CustomLength <= 0 && data.textscriptLength <= 0) 
+                        if (data.Audiolength <= 0 && (data.mindSyncSettings == null || data.mindSyncSettings.CustomLength <= 0) && data.textscriptLength <= 0) 
                         {
                             sessiondescr.Length = -1;
                         }
                         else
                         {
-                            sessiondescr.Length = Mathf.Max(data.mindSyncSettings.CustomLength, Mathf.Max(data.Audiolength,data.textscriptLength));
+                            sessiondescr.Length = Mathf.Max(data.mindSyncSettings == null ? 0 : data.mindSyncSettings.CustomLength, Mathf.Max(data.Audiolength,data.textscriptLength));
                         }
                         sessionList.Add(sessiondescr);
                     }
                     catch (Exception ex)
                     {
-                        Console.WriteLine(ex);
+                        Debug.LogException(ex);
                     }
 
                     yield return null;

@@ -66,7 +66,7 @@ public class SessionManager : MonoBehaviour
 
         String filepath = folder + "/" + sessionFile;
         String folderout = folder + "/" + Path.GetFileNameWithoutExtension(filepath) + "/";
-        BinaryFormatter bf = new BinaryFormatter();
+        BinaryFormatter bf = new BinaryFormatter { Binder = new SessionFileBinder() };
         var file = File.Open(filepath, FileMode.Open);
         Session_1_1 data = null;
         try

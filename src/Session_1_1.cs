@@ -74,7 +74,7 @@ class typeconvertor : System.Runtime.Serialization.SerializationBinder
 
         Debug.Log("typeName : ");
 
-        return returntype;
+        return new SessionFileBinder().BindToType(assemblyName, typeName);
     }
 }
 

@@ -16,6 +16,8 @@ public class SimpleWaterHeightAnimator : MonoBehaviour
 
     private float currentHeight;
 
+    private Tween waveTween;
+
     private void Start()
     {
         StartY = base.transform.localPosition.y;
@@ -25,7 +27,7 @@ public class SimpleWaterHeightAnimator : MonoBehaviour
         // The first leg takes only half of WaveTime because it goes from the centre to the lower
         // peak, half the full swing.
         float number = StartY - HeightVariance / 2f;
-        DOTween.To(() => currentHeight, delegate(float x)
+        waveTween = DOTween.To(() => currentHeight, delegate(float x)
         {
             currentHeight = x;
         }, number, WaveTime / 2f).OnComplete(OnOscillationPeak);
@@ -48,10 +50,18 @@ public class SimpleWaterHeightAnimator : MonoBehaviour
         {
             num = StartY + HeightVariance / 2f;
         }
-        DOTween.To(() => currentHeight, delegate(float x)
+        waveTween = DOTween.To(() => currentHeight, delegate(float x)
         {
             currentHeight = x;
         }, num, WaveTime).OnComplete(OnOscillationPeak);
+    }
+
+    /// <summary>
+    /// The chain of tweens ends with the object.
+    /// </summary>
+    private void OnDestroy()
+    {
+        waveTween.Kill();
     }
 
     /// <summary>

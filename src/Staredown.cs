@@ -487,12 +487,12 @@ public class Staredown : MonoBehaviour, iSettingsDependency
     private void clearCurrentGuiObject()
     {
         // The cast to MonoBehaviour uses Unity's null check, so destroyed objects also count as
-        // null.
+        // null. Their activation is forgotten all the same, or no later object could be activated by gaze.
+        currentVrObjectAlreadyActivated = false;
         if ((MonoBehaviour)currentVrGuiObject != null)
         {
             currentVrGuiObject.OnGazeLeft();
             currentVrGuiObject = null;
-            currentVrObjectAlreadyActivated = false;
             gazeProgress = 0f;
             UpdateGazeProgressVisuals();
         }

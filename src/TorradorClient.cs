@@ -125,7 +125,7 @@ public class TorradorClient : MonoBehaviour
 						.GetCurrentPartialProgress(); // IMPORTANT!!!: downloads of filesize < 1mb will probably finish before this is called and bug all states
 
 				Debug.Log("downloading file: " + partialProgress);
-				if (partialProgress > 99)
+				if (partialProgress > .99f)
 				{
 					UpdateTransmissionStatus("Trying to download session ....");
 				}

@@ -36,8 +36,8 @@ public static class TorradorFileHandler
 			string filename = Path.GetFileNameWithoutExtension(sourcefile);
 			string descriptionFile = extractPath + "/" + Path.GetFileNameWithoutExtension(sourcefile) + ".mmmcore";
 			System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter =
-				new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-			FileStream file = File.Open(descriptionFile, FileMode.Open);
+				new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = new SessionFileBinder() };
+			using FileStream file = File.Open(descriptionFile, FileMode.Open);
 			Session newSession = (Session)formatter.Deserialize(file);
 			file.Close();
 
@@ -51,7 +51,7 @@ public static class TorradorFileHandler
 		}
 		catch (Exception e)
 		{
-			Console.WriteLine(e);
+			Debug.LogException(e);
 		}
 
 		return false;
@@ -69,8 +69,8 @@ public static class TorradorFileHandler
 				string filePath = sessionsPath + "/" + sessionFilename;
 
 				System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter =
-					new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-				FileStream fileStream = File.Open(filePath, FileMode.Open);
+					new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = new SessionFileBinder() };
+				using FileStream fileStream = File.Open(filePath, FileMode.Open);
 				FinalSessionDescription finalSessionDescription =
 					(FinalSessionDescription)formatter.Deserialize(fileStream);
 				fileStream.Close();

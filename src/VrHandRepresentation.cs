@@ -21,7 +21,7 @@ public class VrHandRepresentation : MonoBehaviour {
 	private TorradorVrManager.ControllerType lastControllerType;
 
 	private void OnEnable () {
-		RefreshRepresentation (true);
+		SetVisibility (visible);
 	}
 
 	private void RefreshRepresentation (bool force) {

@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -14,6 +16,18 @@ using Object = UnityEngine.Object;
 
 public class HubTests
 {
+    /// <summary>Writes a Session_1_1_Alpha1 under the name "Session", as the alpha versions did.</summary>
+    private class AlphaNames : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName) => null;
+
+        public override void BindToName(Type type, out string assemblyName, out string typeName)
+        {
+            assemblyName = null;
+            typeName = type == typeof(Session_1_1_Alpha1) ? "Session" : null;
+        }
+    }
+
     private static string[] Listed(Harness h) =>
         h.Find("Hub/LibraryMenuRoot/List/Content").GetComponentsInChildren<TextMeshProUGUI>().Select(t => t.text).ToArray();
 
@@ -44,14 +58,19 @@ public class HubTests
     {
         using var h = Harness.AtHub();
         Sessions.Imported(h, "Calm", s => { s.ContainsIconPng = true; s.IconData = Sessions.Png(8, 4); });
+        Sessions.Imported(h, "Bare", s => s.mindSyncSettings = null);
         string legacy = Application.persistentDataPath + "/v1Sessions";
-        Directory.CreateDirectory(legacy);
-        File.Move(Application.persistentDataPath + "/.v1Sessions/Calm.mmmcore", legacy + "/Calm.mmmcore");
-        Directory.Move(Application.persistentDataPath + "/.v1Sessions/Calm", legacy + "/Calm");
-        Directory.Delete(Application.persistentDataPath + "/.v1Sessions");
+        Directory.Move(Application.persistentDataPath + "/.v1Sessions", legacy);
+        using (var alpha = File.Create(legacy + "/Old.mmmcore"))
+            new BinaryFormatter { Binder = new AlphaNames() }.Serialize(alpha, new Session_1_1_Alpha1 { Name = "Old", formatVersion = 1, audiolength = 30 });
         h.Run("click Hub/MainMenuRoot/Library", "wait 1");
         Assert.False(Directory.Exists(legacy));
-        Assert.Equal(new[] { "Breathe and Relax", "Calm" }, Listed(h));
+        Assert.Equal(new[] { "Breathe and Relax", "Bare", "Calm", "Old" }, Listed(h).OrderBy(n => n == "Breathe and Relax" ? "" : n));
+        using (var converted = File.OpenRead(Application.persistentDataPath + "/.v1Sessions/Old.mmmcore"))
+        {
+            Assert.Equal("Old", ((Session)new BinaryFormatter().Deserialize(converted)).Name);
+            Assert.Equal(30, ((SessionAddendumV1)new BinaryFormatter().Deserialize(converted)).Audiolength);
+        }
         Assert.Equal(8, h.LibraryItem("Calm").transform.Find("Image").GetComponent<Image>().sprite.texture.width);
         Assert.False(h.Find("Hub/LibraryMenuRoot/List/Spinner").activeSelf);
     }
@@ -187,6 +206,12 @@ public class HubTests
             h.Run("wait 0.02");
         }
         proxy.Stop();
+        h.Run("click Hub/LegalMenuRoot/Download");
+        for (int i = 0; i < 50; i++)
+        {
+            Thread.Sleep(10);
+            h.Run("wait 0.02");
+        }
         Environment.SetEnvironmentVariable("HTTP_PROXY", null);
         Assert.Equal("GET http://downloads.example/torrador/legal.txt HTTP/1.1", request);
         Assert.Equal("Imprint: Torrador", File.ReadAllText(Application.persistentDataPath + "/legal.txt"));

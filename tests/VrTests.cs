@@ -96,6 +96,17 @@ public class VrTests
         Look(h, 660, 540);
         h.Run("wait 3");
         Assert.Equal(3, clicks);
+
+        // Play, activated by gaze, goes with the hub; in the hub shown again the first button looked at still activates by gaze.
+        h.Run("click Hub/SettingsMenuRoot/Settings/GazeButtons/Toggle", "click Hub/SettingsMenuRoot/Back", "click Hub/MainMenuRoot/Library",
+            "wait 1", "click Hub/LibraryMenuRoot/List/Content/SessionItem(Clone)");
+        Look(h, 1500, 240);
+        h.Run("wait 4");
+        Assert.NotNull(h.Find("SessionManager"));
+        Look(h, 960, 740);
+        TorradorSceneManager.GetInstance().TransitionTo("hub");
+        h.Run("wait 4.5");
+        Assert.True(h.Find("Hub/LibraryMenuRoot").activeSelf);
     }
 
     [Fact]

@@ -37,7 +37,7 @@ namespace Sessionmaker {
             string coreFile = Directory.GetFiles(unpacked, "*.mmmcore").First();
             Session_1_1 session;
             using (FileStream stream = File.OpenRead(coreFile)) {
-                BinaryFormatter formatter = new BinaryFormatter();
+                BinaryFormatter formatter = new BinaryFormatter { Binder = new SessionFileBinder() };
                 Session core = (Session)formatter.Deserialize(stream);
                 SessionAddendumV1 addendum = core.formatVersion == 1 ? (SessionAddendumV1)formatter.Deserialize(stream) : null;
                 session = new Session_1_1(core, addendum);

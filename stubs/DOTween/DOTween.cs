@@ -57,11 +57,14 @@ namespace DG.Tweening
         {
             foreach (var t in tweens.ToArray())
             {
+                if (!tweens.Contains(t)) continue;
                 bool finished = true;
                 UnityEngine.Engine.Invoke(() => finished = t.Advance(dt));
                 if (finished) tweens.Remove(t);
             }
         }
+
+        internal static void Kill(Tween t) => tweens.Remove(t);
 
         internal static void Clear()
         {
@@ -105,6 +108,12 @@ namespace DG.Tweening
     {
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
+    }
+
+    public static class TweenExtensions
+    {
+        /// <summary>Stops the tween where it is, without its OnComplete; a null tween is ignored.</summary>
+        public static void Kill(this Tween t) { if (t != null) DOTween.Kill(t); }
     }
 
     public static class ShortcutExtensions

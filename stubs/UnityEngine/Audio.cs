@@ -48,6 +48,7 @@ namespace UnityEngine
         public bool isDone => task.IsCompleted;
         public override bool keepWaiting => !isDone;
         public byte[] bytes => task.IsCompletedSuccessfully ? task.Result : new byte[0];
+        public string error => task.IsFaulted ? task.Exception.GetBaseException().Message : null;
 
         public AudioClip GetAudioClip(bool threeD)
         {

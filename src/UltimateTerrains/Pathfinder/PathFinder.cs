@@ -166,7 +166,7 @@ namespace UltimateTerrains.Pathfinder {
                 // The goal counts as reached within squared distance 3 in world units, whatever
                 // step is. The final node adds 1 to both costs.
                 if (Vector3d.DistanceSquared(cur.Position, end) <= 3) { //1+1+1
-                    return new SearchNode(end, cur.PathCost + 1, cur.Cost + 1, cur);
+                    return new SearchNode(end, cur.Cost + 1, cur.PathCost + 1, cur);
                 }
 
                 foreach (Surrounding point in aboveGroundOnly ? GroundSurroundings : Surroundings) {
