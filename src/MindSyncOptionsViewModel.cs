@@ -53,7 +53,7 @@ public class MindSyncOptionsViewModel : MonoBehaviour
 
     private void UpdateFromCurrentSessionModel()
     {
-        mindSyncSettings = CurrentSessionModel.MindSyncSettings;
+        _mindSyncSettings = CurrentSessionModel.MindSyncSettings;
 
         if (_mindSyncOptionsHandler)
         {

@@ -93,7 +93,7 @@ public class TextScriptViewModel : MonoBehaviour
         
         // lastLength comes from the parse just above, which sets it only when the whole script is
         // valid.
-        input = input + lastLength + " | ";
+        input = input + lastLength.ToString(CultureInfo.InvariantCulture) + " | ";
         ScriptingInput = input;
     }
     
@@ -221,9 +221,9 @@ public class TextScriptViewModel : MonoBehaviour
 
         lastLength = totalLength;
 
-        // The script is written to the session only after it parses without error, or above when
-        // it empties the session's script.
-        CurrentSessionModel.TextScript = ScriptingInput;
+        // The script is written to the session only after it parses without error and differs from
+        // the session's, or above when it empties the session's script.
+        if (CurrentSessionModel.TextScript != ScriptingInput) CurrentSessionModel.TextScript = ScriptingInput;
     }
 
 

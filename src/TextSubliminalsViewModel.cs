@@ -59,14 +59,16 @@ public class TextSubliminalsViewModel : DatabindingViewModelBehavior
     #region BUTTON CLICK HANDLERS CALLED BY BUTTONS/FIELDS
 
     /// <summary>
-    /// Writes straight into the session's TextSubliminals object, so that object has to exist when
-    /// editing ends.
+    /// Writes into the session's TextSubliminals object, a new one for a session without, and hands
+    /// it back to the session, which marks it unsaved.
     /// </summary>
     public void OnEndEditTextSubliminals(string newValue)
     {
         TextSubliminals = newValue;
 
-            CurrentSessionModel.TextSubliminals.Subliminals = TextSubliminals;
+            var textSubliminals = CurrentSessionModel.TextSubliminals ?? new Session.TextSubliminals();
+            textSubliminals.Subliminals = TextSubliminals;
+            CurrentSessionModel.TextSubliminals = textSubliminals;
     }
 
     #endregion

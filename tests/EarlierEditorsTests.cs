@@ -185,11 +185,15 @@ public class EarlierEditorsTests
         h.Run("type Editors/Script/Input 0 | 90 | hello");
         Assert.Equal("Length of Script: 1 minute and 30 seconds", Length());
 
-        EngineHost.KeyDown(KeyCode.Return);
-        input.text += "\n";
-        EngineHost.KeyUp(KeyCode.Return);
-        EngineHost.Step();
-        Assert.Equal("0 | 90 | hello\n90 | ", input.text);
+        Harness.InCulture("de-DE", () =>
+        {
+            h.Run("type Editors/Script/Input 0 | 90.5 | hello");
+            EngineHost.KeyDown(KeyCode.Return);
+            input.text += "\n";
+            EngineHost.KeyUp(KeyCode.Return);
+            EngineHost.Step();
+        });
+        Assert.Equal("0 | 90.5 | hello\n90.5 | ", input.text);
 
         h.Run("type Editors/Script/Input 0 | 90 | hello\\n90 | 45 | world");
         Assert.Equal(("Length of Script: 2 minutes and 15 seconds", ""), (Length(), Error()));

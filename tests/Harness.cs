@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -56,6 +57,14 @@ public sealed class Harness : IDisposable
     public GameObject Find(string path) => EngineHost.FindAny(path);
 
     public T Find<T>(string path) => Find(path).GetComponent<T>();
+
+    /// <summary>Runs the action with that culture as the current one (a decimal comma: "de-DE"), then restores the earlier one.</summary>
+    public static void InCulture(string name, Action action)
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo(name);
+        try { action(); } finally { CultureInfo.CurrentCulture = culture; }
+    }
 
     public void Dispose()
     {

@@ -98,9 +98,12 @@ public class SessionMakerTests
         h.Run("type " + F + "General/Description Deep", "click Window/Ribbon/Save", "wait 0.1");
         Assert.Equal("Deep", Read(h.DataPath + "/X.torrador").Item1.Description);
         Assert.False(Interactable(h, "Window/Ribbon/Save"));
-        // New forgets the loaded file: Save asks for one, as Save As does, and X stays as it was.
-        h.Run("click Window/Ribbon/New", "wait 0.1", "type " + F + "General/Name Other", "pick " + h.DataPath + "/Y.torrador", "click Window/Ribbon/Save", "wait 0.1");
+        // New leaves nothing to save and forgets the loaded file: Save asks for one, as Save As does, and X stays as it was.
+        h.Run("click Window/Ribbon/New", "wait 0.1");
+        Assert.False(Interactable(h, "Window/Ribbon/Save"));
+        h.Run("type " + F + "General/Name Other", "pick " + h.DataPath + "/Y.torrador", "click Window/Ribbon/Save", "wait 0.1");
         Assert.Equal(("Calm", "Other"), (Read(h.DataPath + "/X.torrador").Item1.Name, Read(h.DataPath + "/Y.torrador").Item1.Name));
+        Assert.False(Interactable(h, "Window/Ribbon/Save"));
     }
 
     [Fact]
@@ -126,6 +129,11 @@ public class SessionMakerTests
         // Loaded first thing after the start, the session shows its audio file with the load itself.
         using var fresh = LoadFresh(h);
         Assert.Equal(("tone.wav", "1 minute, 5 seconds"), (Text(fresh, F + "Audio/Filename"), Text(fresh, F + "Audio/Length")));
+        // An audio view that starts after the load shows the file too.
+        var late = new GameObject("LateAudio").AddComponent<AudioTabViewFlat>();
+        late.Set("filename", late.gameObject.AddComponent<TextMeshProUGUI>()).Set("audioLength", new GameObject().AddComponent<TextMeshProUGUI>());
+        fresh.Run("wait 0.1");
+        Assert.Equal(("tone.wav", "1 minute, 5 seconds"), (((TMP_Text)late.Get("filename")).text, ((TMP_Text)late.Get("audioLength")).text));
         fresh.Run("click " + F + "Tabs/Audio", "click " + F + "Audio/Clear", "wait 0.1");
         Assert.Equal(("- None -", ""), (Text(fresh, F + "Audio/Filename"), CurrentSessionModel.AudioFileName));
         Assert.Empty(Directory.GetFiles(fresh.DataPath + "/SessionMakerTemp"));
@@ -161,6 +169,7 @@ public class SessionMakerTests
         using var h = Maker();
         const string P = F + "PictureSubliminals/";
         h.Run("click " + F + "Tabs/PictureSubliminals", "pick " + Png(h, "a.png", 2, 2) + " " + Png(h, "b.png", 3, 1), "click " + P + "Add", "wait 0.1");
+        Assert.True(Interactable(h, "Window/Ribbon/Save"));
         h.Run("click " + P + "List/Item1", "wait 0.1");
         Assert.Equal("b.png", h.Find<Image>(P + "Preview").sprite.name);
         Assert.True(Interactable(h, P + "Remove"));
@@ -197,6 +206,11 @@ public class SessionMakerTests
         Assert.Equal("Relax\nBreathe", CurrentSessionModel.TextSubliminals.Subliminals);
         Assert.Equal("Relax\nBreathe", SaveNewLoad(h).core.textSubliminals.Subliminals);
         Assert.Equal("Relax\nBreathe", Text(h, F + "TextSubliminals/Text"));
+        // An edit marks the loaded session unsaved; a session file without text subliminals takes them.
+        h.Run("click " + F + "Tabs/TextSubliminals", "type " + F + "TextSubliminals/Text Calm", "wait 0.1");
+        Assert.True(Interactable(h, "Window/Ribbon/Save"));
+        h.Run("pick " + Sessions.Make(h.DataPath, "Old", s => s.textSubliminals = null), "click Window/Ribbon/Load", "click " + F + "Tabs/TextSubliminals", "type " + F + "TextSubliminals/Text Calm", "wait 0.1");
+        Assert.Equal("Calm", CurrentSessionModel.TextSubliminals.Subliminals);
     }
 
     [Fact]
@@ -241,8 +255,10 @@ public class SessionMakerTests
         using var fresh = LoadFresh(h);
         fresh.Run("click " + F + "Tabs/TextScript", "wait 0.1");
         Assert.Equal(("0 | 2 | Hello\n2.5 | 63 | World", "Length of Script: 1 minute and 5 seconds"), (Text(fresh, S + "Input"), Text(fresh, S + "Length")));
-        fresh.Run("click " + S + "AutoAdd", "wait 0.1", "type " + S + "Input 0 | 2 | Hello\\n", "wait 0.1");
-        Assert.Equal("0 | 2 | Hello\n2 | ", Text(fresh, S + "Input"));
+        Assert.False(Interactable(fresh, "Window/Ribbon/Save"));
+        fresh.Run("click " + S + "AutoAdd", "wait 0.1");
+        Harness.InCulture("de-DE", () => fresh.Run("type " + S + "Input 0 | 2.5 | Hello\\n", "wait 0.1"));
+        Assert.Equal("0 | 2.5 | Hello\n2.5 | ", Text(fresh, S + "Input"));
         // An emptied script leaves the session.
         fresh.Run("type " + S + "Input", "wait 0.1");
         Assert.Equal(("Text is empty, feature is unused.", ""), (Text(fresh, S + "Length"), Text(fresh, "Window/Summary/Root/Length")));
@@ -282,6 +298,7 @@ public class SessionMakerTests
         var m = CurrentSessionModel.MindSyncSettings;
         Assert.Equal((true, 200f, 10f, 4f, 60, 30), (m.UseBinauralBeats, m.BinauralBaseFrequency, m.WakeFrequency, m.TranceFrequency, m.BringDownTime, m.WakeUpTime));
         m = SaveNewLoad(h).core.mindSyncSettings;
+        Assert.False(Interactable(h, "Window/Ribbon/Save"));
         Assert.Equal((true, 200f, 4f, 60), (m.UseBinauralBeats, m.BinauralBaseFrequency, m.TranceFrequency, m.BringDownTime));
         Assert.True(h.Find<Toggle>(M + "BinauralBeats").isOn);
         Assert.Equal(("200", "4", "30"), (Text(h, M + "BaseTone"), Text(h, M + "TranceFrequency"), Text(h, M + "WakeUpTime")));

@@ -51,7 +51,7 @@ namespace OldSessionmaker
             if (AutoAddSecondsToggle.isOn) {
                 if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)) {
                     if (lastChanged.EndsWith("\r\n") || lastChanged.EndsWith("\n") || lastChanged.EndsWith("\r")) {
-                        lastChanged += lastLength + " | ";
+                        lastChanged += lastLength.ToString(System.Globalization.CultureInfo.InvariantCulture) + " | ";
                         ScriptingInput.text = lastChanged;
                     }
                 }

@@ -48,9 +48,11 @@ namespace TorradorSessionMaker {
         }
 
         public void Init(IAudioTabView audioTabView) {
-            // The view is assigned first so the Filename setter below reaches it.
+            // The view is assigned first so the setters below reach it with the session's audio file,
+            // if a session already has one.
             this.audioTabView = audioTabView;
-            Filename = "";
+            Filename = CurrentSessionModel.AudioFileName;
+            AudioLength = CurrentSessionModel.AudioFileLength;
             EventBus.Instance.Register(this);
         }
 

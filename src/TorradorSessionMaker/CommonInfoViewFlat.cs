@@ -21,8 +21,8 @@ namespace TorradorSessionMaker
             // Init do not echo back to it.
             commonInfoViewModel.Init(this);
 
-            // Any later programmatic set of these fields fires the listeners too, which sends the
-            // value back to the view model.
+            // Later values from the view model are set without notifying, so they do not echo back
+            // to it either.
             InputName.onValueChanged.AddListener(a => { OnNameInputChange(); });
 
             InputDescription.onValueChanged.AddListener(a => { OnDescriptionInputChange(); });
@@ -32,17 +32,17 @@ namespace TorradorSessionMaker
 
         public void SetDescription(string value)
         {
-            InputDescription.text = value;
+            InputDescription.SetTextWithoutNotify(value);
         }
 
         public void SetName(string value)
         {
-            InputName.text = value;
+            InputName.SetTextWithoutNotify(value);
         }
 
         public void SetIsLooping(bool value)
         {
-            ToggleLooping.isOn = value;
+            ToggleLooping.SetIsOnWithoutNotify(value);
         }
 
         private void OnLoopToggleChange()

@@ -206,8 +206,9 @@ namespace TorradorSessionMaker {
         }
 
         /// <summary>
-        /// The session must be loaded before the pictures are read. The event is posted last so
-        /// listeners see the new icon and pictures.
+        /// The session must be loaded before the pictures are read. The event is posted after them
+        /// so listeners see the new icon and pictures; then the loaded session counts as saved,
+        /// whatever the listeners wrote back.
         /// </summary>
         public static void LoadSessionFile(String filePath) {
             SessionFileHandler.ResetTempFolder();
@@ -220,6 +221,7 @@ namespace TorradorSessionMaker {
             }
             ReloadAllPicturesForSession();
             EventBus.Instance.PostEvent(new SessionLoadedEvent());
+            HasUnsavedChanges = false;
         }
 
         /// <summary>
@@ -257,6 +259,7 @@ namespace TorradorSessionMaker {
             SessionFileHandler.SaveSessionFile(_currentSession, filePath);
             // Later SaveSessionFile calls write to this path.
             _currentSessionPath = filePath;
+            HasUnsavedChanges = false;
         }
 
         public static void SaveSessionCopy(String filePath)
@@ -434,16 +437,18 @@ namespace TorradorSessionMaker {
 
         /// <summary>
         /// The file handler changes the files first, then the list is rebuilt. No update event is
-        /// posted, so the unsaved flag does not change.
+        /// posted, as the caller reloads its list itself; the session is marked unsaved.
         /// </summary>
         public static void AddSublimPictures(string[] filePaths) {
             SessionFileHandler.AddSublimPictures(filePaths);
             ReloadAllPicturesForSession();
+            HasUnsavedChanges = true;
         }
 
         public static void RemoveSubliminalPicture(string selectedItemName) {
             SessionFileHandler.RemoveSubliminalPicture(selectedItemName);
             ReloadAllPicturesForSession();
+            HasUnsavedChanges = true;
         }
     }
 }

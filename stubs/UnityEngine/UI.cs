@@ -56,6 +56,8 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(value);
             }
         }
+
+        public void SetIsOnWithoutNotify(bool value) => this.value = value;
     }
 
     /// <summary>A text input: setting text to a new value fires onValueChanged.</summary>
@@ -76,6 +78,8 @@ namespace UnityEngine.UI
                 onValueChanged?.Invoke(value);
             }
         }
+
+        public void SetTextWithoutNotify(string input) => value = input ?? "";
     }
 
     public class InputField : TextInput<InputField.SubmitEvent, InputField.OnChangeEvent>
