@@ -108,9 +108,8 @@ namespace OldSessionmaker
         {
             float range;
             bool hasRange = float.TryParse(text, out range);
-            // The gate checks the wake frequency, yet the bound uses the trance frequency. If the
-            // trance text fails to parse, trance is 0 and no range can pass.
-            bool hasFrequency = IsPositiveFloat(WakeFrequencyInput.text);
+            // The gate checks the trance frequency that the bound uses.
+            bool hasFrequency = IsPositiveFloat(TranceFrequencyInput.text);
             if (hasRange && hasFrequency)
             {
                 float trance;

@@ -33,11 +33,11 @@ namespace OldSessionmaker
 
         private void OnEnable()
         {
-            // Loads the list only when it is empty, so re-enabling the panel does not add
-            // duplicate entries.
-            if(listViewIcons != null && listViewIcons.DataSource.Count == 0)
+            // Reloads the list only when it does not hold every picture, as after a load cut short
+            // by disabling the panel; re-enabling a full list adds no duplicate entries.
+            if(listViewIcons != null && listViewIcons.DataSource.Count != mainscreenViewModel.GetSublimPictures().Length)
             {
-                StartCoroutine(LoadImagesCoroutine());
+                UpdateList();
             }
         }
 
@@ -70,7 +70,9 @@ namespace OldSessionmaker
 
         public void UpdateList()
         {
-            // The list is cleared before reloading, because the coroutine only appends items.
+            // The list is cleared before reloading, because the coroutine only appends items; an
+            // earlier load still running is stopped, so it appends no second copy.
+            StopAllCoroutines();
             listViewIcons.DataSource.Clear();
             StartCoroutine(LoadImagesCoroutine());            
         }

@@ -146,6 +146,11 @@ namespace UnityEngine
             return c;
         }
 
+        public void StopAllCoroutines()
+        {
+            foreach (var c in Engine.coroutines) if (c.owner == this) c.done = true;
+        }
+
         public void Invoke(string methodName, float time)
         {
             Engine.invokes.Add(new Engine.Invocation { target = this, method = methodName, time = Time.time + Math.Max(0f, time) });
