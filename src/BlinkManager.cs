@@ -109,9 +109,10 @@ public class BlinkManager : MonoBehaviour
             
             newStrobeMethodTimer += Frequency * Time.deltaTime;
             
-            while (newStrobeMethodTimer > Frequency)
+            // Wrapped by 2, the period of sin(PI*t), so the phase goes on unbroken.
+            while (newStrobeMethodTimer > 2d)
             {
-                newStrobeMethodTimer -= Frequency;
+                newStrobeMethodTimer -= 2d;
             }
 
             // The timer grows by one every 1/Frequency seconds, and sin(PI*t) changes sign at each

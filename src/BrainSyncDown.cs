@@ -141,7 +141,7 @@ public class BrainSyncDown : MonoBehaviour
         stage_WakeUpPlateau.Intensity = 0;
         stage_WakeUpPlateau.LengthInSeconds = wakeUpPlateauTime;
         stage_WakeUpPlateau.TargetFrequency = StartingFrequency;
-        stage_WakeUpPlateau.TimeToReachTarget = WakeUpTime;
+        stage_WakeUpPlateau.TimeToReachTarget = wakeUpPlateauTime;
         stage_WakeUpPlateau.BaseFrequency = BaseFrequency;
 
         // With no session length only the plateau and bring-down are used, and the bring-down

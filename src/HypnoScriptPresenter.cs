@@ -194,6 +194,7 @@ public class HypnoScriptPresenter : MonoBehaviour
         if (HypnoText == null)
         {
             Debug.LogError("HypnoText not set to an valid object!");
+            return;
         }
 
         HypnoText.transform.SetParent(EffectRoot.transform);
@@ -231,8 +232,8 @@ public class HypnoScriptPresenter : MonoBehaviour
     void ParseScriptLines() {
         if (newScriptLines.Length == 0) {
             ParseScriptLinesAlt(ScriptLines);
-        } else {
-            InitWithTextScript(newScriptLines);
+        } else if (!InitWithTextScript(newScriptLines)) {
+            Debug.LogError("newScriptLines is not a valid script!");
         }
     }
     /// <summary>
@@ -244,8 +245,8 @@ public class HypnoScriptPresenter : MonoBehaviour
     {
         parsedScriptLines = new List<ScriptLine>();
         // A leading blank entry is added only when the first line starts after 0. The list above
-        // starts at 0, so it gets none.
-        if (scriptLines[0].StartTime > 0.0M)
+        // starts at 0, so it gets none; a script of blank lines gives no entries.
+        if (scriptLines.Length > 0 && scriptLines[0].StartTime > 0.0M)
         {
             parsedScriptLines.Add(new ScriptLine(scriptLines[0].StartTime, ""));
         }
@@ -268,14 +269,14 @@ public class HypnoScriptPresenter : MonoBehaviour
                 // else: perfect timing, lines follow directly!
             }
         }
-        // Total length is the end of the last line. For the built-in list that is 492.8 + 4.6 =
-        // 497.4 s.
-        length = scriptLines[scriptLines.Length - 1].StartTime + scriptLines[scriptLines.Length - 1].StayTime;
+        // Total length is the end of the last line, 0 without lines. For the built-in list that is
+        // 492.8 + 4.6 = 497.4 s.
+        length = scriptLines.Length == 0 ? 0 : scriptLines[scriptLines.Length - 1].StartTime + scriptLines[scriptLines.Length - 1].StayTime;
     }
 
     void LoadScriptLine()
     {
-        if (parsedScriptLines == null || parsedScriptLines.Count == 0 || currentLineIndex > parsedScriptLines.Count + 1 )
+        if (parsedScriptLines == null || parsedScriptLines.Count == 0 || currentLineIndex >= parsedScriptLines.Count)
         {
             return;
         }
@@ -314,7 +315,7 @@ public class HypnoScriptPresenter : MonoBehaviour
         timer += (decimal)Time.deltaTime;
         if (timer > currentLine.StayTime)
         {
-            timer = 0.0M;
+            timer -= currentLine.StayTime;
             currentLineIndex++;
             LoadScriptLine();
         }

@@ -90,6 +90,11 @@ public class MenuManager : MonoBehaviour
 		vrManager = FindObjectOfType<TorradorVrManager>();
 	}
 
+	void OnDestroy()
+	{
+		CardboardMagnetSensor.OnCardboardTrigger -= OnCardBoardTrigger;
+	}
+
 	void OnCardBoardTrigger()
 	{
 		if (!isMenuOpen)
@@ -171,7 +176,7 @@ public class MenuManager : MonoBehaviour
 
 		isMenuOpen = true;
 
-		FindObjectOfType<TorradorVrManager>().ShowControllers(true);
+		if (vrManager) vrManager.ShowControllers(true);
 	}
 
 	public void CloseMenu()
@@ -187,7 +192,7 @@ public class MenuManager : MonoBehaviour
 			GazerObject.SetActive(false);
 		}
 
-		FindObjectOfType<TorradorVrManager>().ShowControllers(false);
+		if (vrManager) vrManager.ShowControllers(false);
 	}
 
 	private void OnMenuClosed()

@@ -11,6 +11,11 @@ public class QuitSessionOnAnyInput : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        CardboardMagnetSensor.OnCardboardTrigger -= OnCardBoardTrigger;
+    }
+
     private void OnCardBoardTrigger()
     {
         QuitSession();

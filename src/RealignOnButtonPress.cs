@@ -13,6 +13,11 @@ public class RealignOnButtonPress : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        CardboardMagnetSensor.OnCardboardTrigger -= OnCardBoardTrigger;
+    }
+
     private void OnCardBoardTrigger()
     {
         Realign();

@@ -88,6 +88,11 @@ public class SessionManager : MonoBehaviour
         }
         this.session = data;
         file.Close();
+        if (data == null)
+        {
+            QuitSession();
+            return;
+        }
         GeneralManager generalManager = FindObjectOfType<GeneralManager>();
 
 
@@ -116,7 +121,7 @@ public class SessionManager : MonoBehaviour
         }
 
         //subliminal audio
-        if (data.textSubliminals != null && !String.IsNullOrEmpty(data.textSubliminals.Subliminals))
+        if (data.textSubliminals != null && !String.IsNullOrWhiteSpace(data.textSubliminals.Subliminals))
         {
             Session.TextSubliminals curSubliminal = data.textSubliminals;
             TextSubliminalsManager.SetupWithNewSublims(curSubliminal.Subliminals);
@@ -186,8 +191,15 @@ public class SessionManager : MonoBehaviour
                         break;
                     default:
                         Debug.Log("unsupported file type: " + ext);
+                        SetTimerFromSessionLength();
+                        initialized = true;
                         break;
                 }
+            }
+            else
+            {
+                SetTimerFromSessionLength();
+                initialized = true;
             }
         }
         else
@@ -233,7 +245,7 @@ public class SessionManager : MonoBehaviour
             WWW www = new WWW(containingAUrlPath);
             AudioClip clip = www.GetAudioClip(false);
 
-            while (clip.loadState != AudioDataLoadState.Loaded)
+            while (clip.loadState != AudioDataLoadState.Loaded && clip.loadState != AudioDataLoadState.Failed)
             {
                 Debug.Log("loading file... " + clip.loadState);
                 yield return www;
@@ -356,7 +368,7 @@ public class SessionManager : MonoBehaviour
     {
         // IMPORTANT: if you change stuff here, also modify RestartSession()
 
-        if (!OverrideForHardCodedSession && session.Audiolength <= 0 && session.mindSyncSettings.CustomLength <= 0 && session.textscriptLength <= 0)
+        if (!OverrideForHardCodedSession && session.Audiolength <= 0 && session.mindSyncSettings?.CustomLength <= 0 && session.textscriptLength <= 0)
         {
             if (AudioFile != null && AudioFile.clip != null)
             {

@@ -72,14 +72,14 @@ public class Sinus : MonoBehaviour
             // Every sample frame writes to index i+1, so the buffer must have at least two
             // channels.
             data[i + 1] = (float)(num4 * Math.Sin(phaseRight));
-            // Resetting the phase keeps the double from growing without end.
+            // Taking 2π off keeps the phase from growing without end and keeps its overshoot.
             if (phaseLeft > Math.PI * 2.0)
             {
-                phaseLeft = 0.0;
+                phaseLeft -= Math.PI * 2.0;
             }
             if (phaseRight > Math.PI * 2.0)
             {
-                phaseRight = 0.0;
+                phaseRight -= Math.PI * 2.0;
             }
         }
     }

@@ -94,9 +94,8 @@ public class TextSubliminalsManager : MonoBehaviour {
 
     // should be a newline seperated string of subliminals
     public void SetupWithNewSublims(string newlineSeperatedSubliminals) {
-        // Each line becomes one phrase; a trailing newline yields an empty phrase, and "\r" from
-        // Windows line endings stays at the end of each line.
-        subliminals = newlineSeperatedSubliminals.Split('\n');
+        // Each non-empty line becomes one phrase; "\r" from Windows line endings ends a line too.
+        subliminals = newlineSeperatedSubliminals.Split(new[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
     }
 
     //should be an instance of Session.SubliminalSettings

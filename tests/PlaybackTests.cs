@@ -26,18 +26,25 @@ public class PlaybackTests
     private static double Frequency(List<float> samples) =>
         Enumerable.Range(1, samples.Count - 1).Count(i => Math.Sign(samples[i]) != Math.Sign(samples[i - 1])) / 2.0 / (samples.Count / 48000.0);
 
+    /// <summary>Both channels of the audio pass, kept while recording says so.</summary>
+    private static (List<float>, List<float>) Channels(Func<bool> recording)
+    {
+        var left = new List<float>();
+        var right = new List<float>();
+        EngineHost.AudioSink = (source, data) =>
+        {
+            if (!recording()) return;
+            for (int i = 0; i < data.Length; i += 2) { left.Add(data[i]); right.Add(data[i + 1]); }
+        };
+        return (left, right);
+    }
+
     [Fact]
     public void SessionWithEveryFeaturePlaysAndReturnsToTheHubWithItsLengthsWritten()
     {
         using var h = Harness.AtHub();
-        var left = new List<float>();
-        var right = new List<float>();
         bool record = false;
-        EngineHost.AudioSink = (source, data) =>
-        {
-            if (!record) return;
-            for (int i = 0; i < data.Length; i += 2) { left.Add(data[i]); right.Add(data[i + 1]); }
-        };
+        var (left, right) = Channels(() => record);
         Sessions.Imported(h, "Full", s =>
         {
             s.HypnoticEffect = "Vortex";
@@ -148,6 +155,42 @@ public class PlaybackTests
     }
 
     [Fact]
+    public void MindSyncAboveTheFrameRateKeepsItsTonesAndStrobeAndFadesOutByTheEnd()
+    {
+        using var h = Harness.AtHub();
+        bool record = false;
+        var (left, right) = Channels(() => record);
+        Sessions.Imported(h, "Gamma", s => s.mindSyncSettings = new Session.MindSyncSettings { UseBinauralBeats = true, UseSlowStrobe = true, BinauralBaseFrequency = 3000, WakeFrequency = 60.5f, TranceFrequency = 60.5f, BringDownTime = 1, WakeUpTime = 3, CustomLength = 12 });
+        Play(h, "Gamma");
+        h.Run("wait 5");
+        record = true;
+        var strobe = new HashSet<float>();
+        for (int frame = 0; frame < 120; frame++)
+        {
+            h.Run("wait 0.016");
+            strobe.Add(h.Find<Image>("SessionManager/BrainSync/Strobe/Left2D").color.a);
+        }
+        record = false;
+        Assert.InRange(Frequency(left), 2965, 2975);
+        Assert.InRange(Frequency(right), 3025, 3035);
+        Assert.Equal(new HashSet<float> { 0f, 1f }, strobe);
+        h.Run("wait 9");   // 11.8 s in: the last second fades the tones out
+        Assert.InRange(h.Find<Sinus>("SessionManager/BrainSync/Tones").Intensity, 0f, 0.3f);
+    }
+
+    [Fact]
+    public void ScriptOfBlankLinesLeavesTheAudioToPlayAndEnd()
+    {
+        using var h = Harness.AtHub();
+        Sessions.Imported(h, "Blank", s => s.textScript = "\n\n", audioSeconds: 2);
+        Play(h, "Blank");
+        h.Run("wait 5");
+        Assert.True(h.Find<AudioSource>("SessionManager").isPlaying);
+        h.Run("wait 3");
+        Assert.True(Loaded("hub"));
+    }
+
+    [Fact]
     public void BuiltInSessionRunsItsScriptAndPicturesAndAnyInputReturnsToTheHub()
     {
         using var h = Harness.AtHub();
@@ -158,6 +201,14 @@ public class PlaybackTests
         Assert.Equal("Ready for Mindless Trance!", h.Find("Player/Main Camera/Effects/HypnoText/Text").GetComponent<TextMeshPro>().text);
         Assert.Equal("Hello", h.Find("Player/Main Camera/Effects/Retro/RetroText/Text").GetComponent<TextMeshPro>().text);
         Assert.Contains(Camera.main.GetComponentsInChildren<PictureSubliminal>(), p => p.GetComponent<Renderer>().material.mainTexture?.name.StartsWith("placeholder") == true);
+        // At a headset's 90 frames a second the lines keep to their start times (3.5 s and 59 s).
+        var shown = new Dictionary<string, float>();
+        for (float t = 0; t < 60; t += 1f / 90)
+        {
+            EngineHost.Step(1f / 90);
+            shown.TryAdd(h.Find<TextMeshPro>("Player/Main Camera/Effects/HypnoText/Text").text, t);
+        }
+        Assert.InRange(shown["letting go"] - shown["Hello Subject"], 55.45f, 55.55f);
         h.Run("key Space", "wait 1.5");
         Assert.True(Loaded("hub"));
         Assert.False(Loaded(PlayerScenes.BuiltInSceneName));
