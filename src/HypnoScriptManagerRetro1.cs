@@ -154,12 +154,11 @@ public class HypnoScriptManagerRetro1 : MonoBehaviour {
             return;
         }
         timer += Time.deltaTime;
-        // The timer resets to zero rather than subtracting StayTime, so any frame overshoot is
-        // dropped. Over a long script the real runtime drifts slightly longer than the sum of
-        // StayTimes.
+        // Subtracting StayTime keeps any frame overshoot, so over a long script the real runtime
+        // stays at the sum of StayTimes.
         if (timer > currentLine.StayTime)
         {
-            timer = 0.0f;
+            timer -= currentLine.StayTime;
             currentLineIndex++;
             LoadScriptLine();
         }
