@@ -209,7 +209,7 @@ namespace UnityEngine
                 {
                     b.enabledState = false;
                     Call(b, "OnDisable");
-                    if (!go.activeInHierarchy) foreach (var co in coroutines) if (co.owner == b) co.done = true;
+                    if (!go.activeInHierarchy) (b as MonoBehaviour)?.StopAllCoroutines();
                 }
             }
             if (recurse)
@@ -372,7 +372,7 @@ namespace UnityEngine
         private static void ForgetComponent(Component c)
         {
             c.destroyed = true;
-            foreach (var co in coroutines) if (co.owner == (object)c) co.done = true;
+            (c as MonoBehaviour)?.StopAllCoroutines();
             invokes.RemoveAll(i => i.target == (object)c);
         }
 
