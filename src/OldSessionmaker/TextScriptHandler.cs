@@ -72,49 +72,49 @@ namespace OldSessionmaker
         public void ParseTextScript(){
             ErrorMessage.text = "";
             LengthInfo.text = "";
-            string str = ScriptingInput.text;
-            if (string.IsNullOrEmpty(str)) {
+            string script = ScriptingInput.text;
+            if (string.IsNullOrEmpty(script)) {
                 LengthInfo.text = textLengthEmpty;
                 return;
             }
             // "\r\n" comes first so a CRLF pair counts as one break. Reported line numbers then
             // match the lines in the editor.
-            var sc = Regex.Split(str, "\r\n|\r|\n");
+            var lines = Regex.Split(script, "\r\n|\r|\n");
             List<ScriptLineAlt> scriptLines = new List<ScriptLineAlt>();
-            double st = 0;
+            double startTime = 0;
             double stayLength = 0;
-            for (int i = 0; i < sc.Length; i++) {
-                var scc = sc[i];
+            for (int i = 0; i < lines.Length; i++) {
+                var line = lines[i];
                 // Blank lines are skipped but still counted by i, which keeps error line numbers
                 // aligned.
-                if (string.IsNullOrEmpty(scc)) continue;
+                if (string.IsNullOrEmpty(line)) continue;
                 // A '|' inside the display text yields more than three parts and is rejected.
-                string[] lines = scc.Split(new char[] { '|' });
-                if(lines.Length != 3) {
+                string[] parts = line.Split(new char[] { '|' });
+                if(parts.Length != 3) {
                     SetError("Error in Line " + (i + 1) + ", invalid format");
                     return;
                 }
-                // This is read before TryParse overwrites st and stayLength, so it is the previous
+                // This is read before TryParse overwrites startTime and stayLength, so it is the previous
                 // line's end time, or 0 for the first line. After "10 | 5 | a", a line starting at
                 // 14 fails and one starting at 15 passes.
-                double eT = st + stayLength;
+                double lastEndTime = startTime + stayLength;
                 // Invariant culture means '.' is always the decimal separator, whatever the system
                 // locale.
-                bool P_STTIME = double.TryParse(lines[0].Trim(), System.Globalization.NumberStyles.Float, System.Globalization.NumberFormatInfo.InvariantInfo, out st);
-                bool P_STAYTIME = double.TryParse(lines[1].Trim(), System.Globalization.NumberStyles.Float, System.Globalization.NumberFormatInfo.InvariantInfo, out stayLength);
+                bool startTimeParsed = double.TryParse(parts[0].Trim(), System.Globalization.NumberStyles.Float, System.Globalization.NumberFormatInfo.InvariantInfo, out startTime);
+                bool stayTimeParsed = double.TryParse(parts[1].Trim(), System.Globalization.NumberStyles.Float, System.Globalization.NumberFormatInfo.InvariantInfo, out stayLength);
                 // Only leading whitespace is removed, so a text made only of spaces counts as
                 // empty.
-                string resultT = lines[2].TrimStart();
-                if(!P_STTIME) {
+                string displayText = parts[2].TrimStart();
+                if(!startTimeParsed) {
                     SetError("Error in Line " + (i + 1) + ", could not parse StartTime");
                     return;
-                }else if (!P_STAYTIME) {
+                }else if (!stayTimeParsed) {
                     SetError("Error in Line " + (i + 1) + ", could not parse StayTime");
                     return;
-                } else if (eT > st) {
-                    SetError("Error in Line " + ((i + 1) + ", Line begins before last line finishes at " + eT));
+                } else if (lastEndTime > startTime) {
+                    SetError("Error in Line " + ((i + 1) + ", Line begins before last line finishes at " + lastEndTime));
                     return;
-                } else if (string.IsNullOrEmpty(resultT)) {
+                } else if (string.IsNullOrEmpty(displayText)) {
                     SetError("Error in Line " + (i + 1) + ", TextToDisplay is empty");
                     return;
                 }
@@ -122,7 +122,7 @@ namespace OldSessionmaker
             // The total is the last line's start plus its stay. For "90 | 45 | x" that is 135 s,
             // shown as "2 minutes and 15 seconds". Fractions are truncated, so 59.9 shows as "59
             // seconds".
-            double totalLength = st + stayLength;
+            double totalLength = startTime + stayLength;
             int totalLengthMin = (int)(totalLength / 60);
             int totalLengthSecs = (int)(totalLength %60);
             string textLengthInfo = "Length of Script: ";
