@@ -128,8 +128,8 @@ namespace OldSessionmaker
             PreviewImage.gameObject.SetActive(true);
             int width = PreviewImage.sprite.texture.width;
             int height = PreviewImage.sprite.texture.height;
-            float previewWidth = this.desiredPreviewHeightWidth;
-            float previewHeight = this.desiredPreviewHeightWidth;
+            float previewWidth = desiredPreviewHeightWidth;
+            float previewHeight = desiredPreviewHeightWidth;
             // Scales the longer side to the bound and keeps the aspect ratio. For a 200x100 image
             // with a bound of 100, the preview is 100x50.
             if (width > height)

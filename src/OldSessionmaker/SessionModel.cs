@@ -153,26 +153,26 @@ namespace OldSessionmaker
 
         public void LoadSessionFromData(Session data)
         {
-            this.title = data.Name;
-            this.description = data.Description;
+            title = data.Name;
+            description = data.Description;
             // Assumes audiofile is present, whereas textSubliminals is null-checked below.
-            this.audioFile = data.audiofile.Path;
+            audioFile = data.audiofile.Path;
             if (data.textSubliminals != null)
             {
-                this.subliminals = data.textSubliminals.Subliminals;
+                subliminals = data.textSubliminals.Subliminals;
             }
             else
             {
                 subliminals = "";
             }
-            this.hypnoticEffect = data.HypnoticEffect;
+            hypnoticEffect = data.HypnoticEffect;
             // Unlike CreateSessionData, a null value here stays null in the model.
-            this.mindSyncSettings = data.mindSyncSettings;
-            this.isLooping = data.IsLooping;
-            this.textScript = data.textScript;
+            mindSyncSettings = data.mindSyncSettings;
+            isLooping = data.IsLooping;
+            textScript = data.textScript;
             LoadIconSprite(data.ContainsIconPng, data.IconData);
-            this.textSubliminalsSettings = data.TextSubliminalsSettings;
-            this.imageSubliminalsSettings = data.ImageSubliminalsSettings;
+            textSubliminalsSettings = data.TextSubliminalsSettings;
+            imageSubliminalsSettings = data.ImageSubliminalsSettings;
 
         }
 
@@ -184,9 +184,8 @@ namespace OldSessionmaker
         {
             if (containsIconPng)
             {
-                byte[] fileData = iconData;
                 Texture2D texture = new Texture2D(2, 2);
-                texture.LoadImage(fileData);
+                texture.LoadImage(iconData);
                 IconSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
             }
             else
@@ -201,8 +200,8 @@ namespace OldSessionmaker
         /// </summary>
         public void LoadSessionFromFinalData(FinalSessionDescription data)
         {
-            this.title = data.Name;
-            this.description = data.Description;                        
+            title = data.Name;
+            description = data.Description;                        
             LoadIconSprite(data.ContainsIconPng, data.IconData);            
         }
     }
