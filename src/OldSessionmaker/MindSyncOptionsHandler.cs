@@ -90,14 +90,14 @@ namespace OldSessionmaker
 
         bool IsPositiveInt(string text)
         {
-            int num;
-            return (int.TryParse(text, out num) && num > 0);
+            int value;
+            return (int.TryParse(text, out value) && value > 0);
         }
 
         bool IsPositiveFloat(string text)
         {
-            float num;
-            return (float.TryParse(text, out num) && num > 0);
+            float value;
+            return (float.TryParse(text, out value) && value > 0);
         }
 
         /// <summary>
@@ -130,8 +130,8 @@ namespace OldSessionmaker
             {
                 return true;
             }
-            float num;
-            return (float.TryParse(text, out num) && num >= 0);
+            float value;
+            return (float.TryParse(text, out value) && value >= 0);
         }
 
         /// <summary>

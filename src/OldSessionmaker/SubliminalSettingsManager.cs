@@ -56,28 +56,28 @@ namespace OldSessionmaker
 
         private bool IsPositiveFloat(string text)
         {
-            float num;
-            return float.TryParse(text, out num) && num > 0;
+            float value;
+            return float.TryParse(text, out value) && value > 0;
         }
 
         private bool IsPositiveFloatAndLowerThanInclusive(string text, string comparisonText)
         {
-            float num;
-            bool parsable = float.TryParse(text, out num);
-            float numComparison;
-            bool parsableComparison = float.TryParse(comparisonText, out numComparison);
+            float value;
+            bool parsable = float.TryParse(text, out value);
+            float comparisonValue;
+            bool parsableComparison = float.TryParse(comparisonText, out comparisonValue);
             // When the other bound is unparsable, only positivity is required. For example, min
             // "2" with max "" is valid.
-            return parsable && num > 0 && (!parsableComparison || (parsableComparison && num <= numComparison));
+            return parsable && value > 0 && (!parsableComparison || (parsableComparison && value <= comparisonValue));
         }
 
         private bool IsPositiveFloatAndLargerThanInclusive(string text, string comparisonText)
         {
-            float num;
-            bool parsable = float.TryParse(text, out num);
-            float numComparison;
-            bool parsableComparison = float.TryParse(comparisonText, out numComparison);
-            return parsable && num > 0 && (!parsableComparison || (parsableComparison && num >= numComparison));
+            float value;
+            bool parsable = float.TryParse(text, out value);
+            float comparisonValue;
+            bool parsableComparison = float.TryParse(comparisonText, out comparisonValue);
+            return parsable && value > 0 && (!parsableComparison || (parsableComparison && value >= comparisonValue));
         }
 
         /// <summary>
