@@ -209,9 +209,9 @@ namespace UltimateTerrains.Pathfinder {
         private bool IsWalkable(double step, double maxSlope, Vector3d voxelPos, Vector3d down) {
             if (!terrain.GetVoxelAt(voxelPos + down).IsInside) return false;
             foreach(var point in UpperSurroundings) {
-                Vector3d voxelPos2 = point.Point(step);
-                voxelPos2.y *= maxSlope;
-                if (terrain.GetVoxelAt(voxelPos + voxelPos2).IsInside) return false;
+                Vector3d upperOffset = point.Point(step);
+                upperOffset.y *= maxSlope;
+                if (terrain.GetVoxelAt(voxelPos + upperOffset).IsInside) return false;
             }
             return true;
         }
