@@ -111,12 +111,12 @@ namespace Ez.Binding
         /// </summary>
         public void RemoveLocalBind (string bindName)
         {
-            if (localBinds.TryGetValue(bindName, out var v))
+            if (localBinds.TryGetValue(bindName, out var bind))
             {
                 // The bind leaves the dictionary before Dispose runs, so it can no longer be found
                 // even if Dispose throws.
                 localBinds.Remove(bindName);
-                v.Dispose();
+                bind.Dispose();
             }
         }
 
@@ -127,10 +127,10 @@ namespace Ez.Binding
         {
             // The lookup is by name, so this removes and disposes whatever bind is stored under
             // bind.name. A null bind throws NullReferenceException.
-            if (localBinds.TryGetValue(bind.name, out var v))
+            if (localBinds.TryGetValue(bind.name, out var storedBind))
             {
                 localBinds.Remove(bind.name);
-                v.Dispose();
+                storedBind.Dispose();
             }
         }
 
@@ -234,9 +234,9 @@ namespace Ez.Binding
         {
             // A null bindName throws ArgumentNullException from TryGetValue rather than returning
             // null.
-            if (localBinds.TryGetValue(bindName, out var v))
+            if (localBinds.TryGetValue(bindName, out var bind))
             {
-                return v;
+                return bind;
             }
 
             return null;
