@@ -17,7 +17,7 @@ public abstract class DatabindingViewBehavior : MonoBehaviour
     [Serializable]
     public abstract class DataBindingBase
     {
-        public enum MyEnum
+        public enum BindingType
         {
             None,
             StringToText,
@@ -37,7 +37,7 @@ public abstract class DatabindingViewBehavior : MonoBehaviour
         /// </summary>
         public string name;
 
-        public abstract MyEnum getType();
+        public abstract BindingType getType();
 
         /// <summary>
         /// Called once from InitDataBindings before values arrive.
@@ -55,9 +55,9 @@ public abstract class DatabindingViewBehavior : MonoBehaviour
             label.text = value;
         }
 
-        public override MyEnum getType()
+        public override BindingType getType()
         {
-            return MyEnum.StringToText;
+            return BindingType.StringToText;
         }
 
         public override void Init()
@@ -75,9 +75,9 @@ public abstract class DatabindingViewBehavior : MonoBehaviour
             label.text = value;
         }
 
-        public override MyEnum getType()
+        public override BindingType getType()
         {
-            return MyEnum.StringToTMPText;
+            return BindingType.StringToTMPText;
         }
 
         public override void Init()
@@ -114,9 +114,9 @@ public abstract class DatabindingViewBehavior : MonoBehaviour
             input.text = value;
         }
 
-        public override MyEnum getType()
+        public override BindingType getType()
         {
-            return MyEnum.StringToTMPInput;
+            return BindingType.StringToTMPInput;
         }
     }
 
@@ -149,9 +149,9 @@ public abstract class DatabindingViewBehavior : MonoBehaviour
             input.text = value.ToString(format);
         }
 
-        public override MyEnum getType()
+        public override BindingType getType()
         {
-            return MyEnum.FloatToTMPInput;
+            return BindingType.FloatToTMPInput;
         }
     }
 
@@ -193,9 +193,9 @@ public abstract class DatabindingViewBehavior : MonoBehaviour
             }
         }
 
-        public override MyEnum getType()
+        public override BindingType getType()
         {
-            return MyEnum.BoolToTMPInputColor;
+            return BindingType.BoolToTMPInputColor;
         }
     }
 
@@ -215,9 +215,9 @@ public abstract class DatabindingViewBehavior : MonoBehaviour
             image.sprite = sprite;
         }
 
-        public override MyEnum getType()
+        public override BindingType getType()
         {
-            return MyEnum.SpriteToImage;
+            return BindingType.SpriteToImage;
         }
 
         public override void Init()
@@ -235,9 +235,9 @@ public abstract class DatabindingViewBehavior : MonoBehaviour
             button.interactable = value;
         }
 
-        public override MyEnum getType()
+        public override BindingType getType()
         {
-            return MyEnum.BoolToButtonInteractable;
+            return BindingType.BoolToButtonInteractable;
         }
 
         public override void Init()
@@ -257,9 +257,9 @@ public abstract class DatabindingViewBehavior : MonoBehaviour
             gameObject.SetActive(inverted ? !value : value);
         }
 
-        public override MyEnum getType()
+        public override BindingType getType()
         {
-            return MyEnum.BoolToGameObjectActive;
+            return BindingType.BoolToGameObjectActive;
         }
 
         public override void Init()
@@ -303,9 +303,9 @@ public abstract class DatabindingViewBehavior : MonoBehaviour
             }
         }
 
-        public override MyEnum getType()
+        public override BindingType getType()
         {
-            return MyEnum.SpriteListToListViewIconsSource;
+            return BindingType.SpriteListToListViewIconsSource;
         }
 
         public override void Init()
@@ -344,15 +344,15 @@ public abstract class DatabindingViewBehavior : MonoBehaviour
         {
             if (key.Equals(databinding.name))
             {
-                if (databinding.getType() == DataBindingBase.MyEnum.StringToText)
+                if (databinding.getType() == DataBindingBase.BindingType.StringToText)
                 {
                     ((DataBindingStringToText) databinding).set(value);
                 }
-                else if (databinding.getType() == DataBindingBase.MyEnum.StringToTMPText)
+                else if (databinding.getType() == DataBindingBase.BindingType.StringToTMPText)
                 {
                     ((DataBindingStringToTMPText) databinding).set(value);
                 }
-                else if (databinding.getType() == DataBindingBase.MyEnum.StringToTMPInput)
+                else if (databinding.getType() == DataBindingBase.BindingType.StringToTMPInput)
                 {
                     ((DataBindingStringToTMPInput) databinding).set(value);
                 }
@@ -385,7 +385,7 @@ public abstract class DatabindingViewBehavior : MonoBehaviour
         {
             if (key.Equals(databinding.name))
             {
-                if (databinding.getType() == DataBindingBase.MyEnum.FloatToTMPInput)
+                if (databinding.getType() == DataBindingBase.BindingType.FloatToTMPInput)
                 {
                     ((DataBindingFloatToTMPInput) databinding).set(value);
                 }
@@ -402,15 +402,15 @@ public abstract class DatabindingViewBehavior : MonoBehaviour
         {
             if (key.Equals(databinding.name))
             {
-                if (databinding.getType() == DataBindingBase.MyEnum.BoolToTMPInputColor)
+                if (databinding.getType() == DataBindingBase.BindingType.BoolToTMPInputColor)
                 {
                     ((DataBindingBoolToTMPInputBackgroundColor) databinding).set(value);
                 }
-                else if (databinding.getType() == DataBindingBase.MyEnum.BoolToButtonInteractable)
+                else if (databinding.getType() == DataBindingBase.BindingType.BoolToButtonInteractable)
                 {
                     ((DataBindingBoolToButtonInteractable) databinding).set(value);
                 }
-                else if (databinding.getType() == DataBindingBase.MyEnum.BoolToGameObjectActive)
+                else if (databinding.getType() == DataBindingBase.BindingType.BoolToGameObjectActive)
                 {
                     ((DataBindingBoolToGameObjectActive) databinding).set(value);
                 }
@@ -427,7 +427,7 @@ public abstract class DatabindingViewBehavior : MonoBehaviour
         {
             if (key.Equals(databinding.name))
             {
-                if (databinding.getType() == DataBindingBase.MyEnum.SpriteToImage)
+                if (databinding.getType() == DataBindingBase.BindingType.SpriteToImage)
                 {
                     ((DataBindingSpriteToImage) databinding).set(value);
                 }
@@ -444,7 +444,7 @@ public abstract class DatabindingViewBehavior : MonoBehaviour
         {
             if (key.Equals(databinding.name))
             {
-                if (databinding.getType() == DataBindingBase.MyEnum.SpriteListToListViewIconsSource)
+                if (databinding.getType() == DataBindingBase.BindingType.SpriteListToListViewIconsSource)
                 {
                     ((DataBindingSpriteListToListViewIconsSource) databinding).set(value);
                 }
