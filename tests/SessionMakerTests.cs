@@ -76,7 +76,7 @@ public class SessionMakerTests
     }
 
     [Fact]
-    public void M1_NewSaveAsLoadAndSave()
+    public void NewSaveAsLoadAndSave()
     {
         using var h = Start();
         Assert.Equal("Torrador (v1.0)", Text(h, "Window/Title"));
@@ -107,7 +107,7 @@ public class SessionMakerTests
     }
 
     [Fact]
-    public void M2_TitleDescriptionLooping()
+    public void TitleDescriptionLooping()
     {
         using var h = Maker();
         h.Run("type " + F + "General/Name Calm", "type " + F + "General/Description Deep", "click " + F + "General/Looping", "wait 0.1");
@@ -118,7 +118,7 @@ public class SessionMakerTests
     }
 
     [Fact]
-    public void M3_AudioFileWithItsLengthThenCleared()
+    public void AudioFileWithItsLengthThenCleared()
     {
         using var h = Maker();
         h.Run("click " + F + "Tabs/Audio", "pick " + Sessions.Wav(h.DataPath, 65), "click " + F + "Audio/Browse", "wait 0.1");
@@ -140,7 +140,7 @@ public class SessionMakerTests
     }
 
     [Fact]
-    public void M4_SessionIconSelectedThenCleared()
+    public void SessionIconSelectedThenCleared()
     {
         using var h = Maker();
         var icon = h.Find<Image>(F + "General/Icon");
@@ -164,7 +164,7 @@ public class SessionMakerTests
     }
 
     [Fact]
-    public void M5_PictureSubliminalsAddedPreviewedRemoved()
+    public void PictureSubliminalsAddedPreviewedRemoved()
     {
         using var h = Maker();
         const string P = F + "PictureSubliminals/";
@@ -199,7 +199,7 @@ public class SessionMakerTests
     }
 
     [Fact]
-    public void M6_TextSubliminals()
+    public void TextSubliminals()
     {
         using var h = Maker();
         h.Run("click " + F + "Tabs/TextSubliminals", "wait 0.1", "type " + F + "TextSubliminals/Text Relax\\nBreathe", "wait 0.1");
@@ -214,7 +214,7 @@ public class SessionMakerTests
     }
 
     [Fact]
-    public void M7_SubliminalTimingsForTextAndPictures()
+    public void SubliminalTimingsForTextAndPictures()
     {
         using var h = Maker();
         const string T = F + "TextSubliminals/Settings/", P = F + "PictureSubliminals/Settings/";
@@ -244,7 +244,7 @@ public class SessionMakerTests
     }
 
     [Fact]
-    public void M8_TextScriptLengthAndAutoAddedStartTimes()
+    public void TextScriptLengthAndAutoAddedStartTimes()
     {
         using var h = Maker();
         const string S = F + "TextScript/";
@@ -291,7 +291,7 @@ public class SessionMakerTests
             "type " + M + "TranceFrequency 4", "type " + M + "BringDownTime 60", "type " + M + "WakeUpTime 30", "wait 0.1");
 
     [Fact]
-    public void M9_MindSyncOptions()
+    public void MindSyncOptions()
     {
         using var h = Maker();
         ValidMindSync(h);
@@ -323,7 +323,7 @@ public class SessionMakerTests
     }
 
     [Fact]
-    public void M10_SpiralChoice()
+    public void SpiralChoice()
     {
         using var h = Maker();
         var spirals = h.Find<SpiralChooser>("Window").Spirals;
@@ -337,7 +337,7 @@ public class SessionMakerTests
     }
 
     [Fact]
-    public void M11_SummaryAndFeatureTabs()
+    public void SummaryAndFeatureTabs()
     {
         using var h = Maker();
         const string S = "Window/Summary/Root/";
