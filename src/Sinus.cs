@@ -35,28 +35,28 @@ public class Sinus : MonoBehaviour
 
     private void OnAudioFilterRead(float[] data, int channels)
     {
-        double num = BaseFrequency;
-        double num2 = BaseFrequency;
+        double leftFrequency = BaseFrequency;
+        double rightFrequency = BaseFrequency;
         if (useBinaureals)
         {
             // The two ears are split evenly around the base tone; 440 with 20 gives 430 left and
             // 450 right, and the 20 Hz difference is the beat.
-            num = BaseFrequency - BinauralFrequency / 2.0;
-            num2 = BaseFrequency + BinauralFrequency / 2.0;
+            leftFrequency = BaseFrequency - BinauralFrequency / 2.0;
+            rightFrequency = BaseFrequency + BinauralFrequency / 2.0;
         }
-        double num3 = gain * (double)Intensity;
+        double maxAmplitude = gain * Intensity;
         // Gain times Intensity is capped at 1 so the samples stay within the -1..1 float audio
         // range.
-        if (num3 > 1.0)
+        if (maxAmplitude > 1.0)
         {
-            num3 = 1.0;
+            maxAmplitude = 1.0;
         }
-        double num4 = num3;
+        double amplitude = maxAmplitude;
         // This is the phase step per sample, 2π·f/fs; at 440 Hz and 48000 it is about 0.0576
         // radians.
-        incrementLeft = num * 2.0 * Math.PI / sampling_frequency;
-        incrementRight = num2 * 2.0 * Math.PI / sampling_frequency;
-        incrementIso = BinauralFrequency * 2.0 * (double)(float)Math.PI / sampling_frequency;
+        incrementLeft = leftFrequency * 2.0 * Math.PI / sampling_frequency;
+        incrementRight = rightFrequency * 2.0 * Math.PI / sampling_frequency;
+        incrementIso = BinauralFrequency * 2.0 * Mathf.PI / sampling_frequency;
         for (int i = 0; i < data.Length; i += channels)
         {
             phaseLeft += incrementLeft;
@@ -66,12 +66,12 @@ public class Sinus : MonoBehaviour
             {
                 // Isochronic mode multiplies the amplitude by a sine at BinauralFrequency, so the
                 // volume pulses at that rate.
-                num4 = num3 * Math.Sin(phaseIso);
+                amplitude = maxAmplitude * Math.Sin(phaseIso);
             }
-            data[i] = (float)(num4 * Math.Sin(phaseLeft));
+            data[i] = (float)(amplitude * Math.Sin(phaseLeft));
             // Every sample frame writes to index i+1, so the buffer must have at least two
             // channels.
-            data[i + 1] = (float)(num4 * Math.Sin(phaseRight));
+            data[i + 1] = (float)(amplitude * Math.Sin(phaseRight));
             // Taking 2π off keeps the phase from growing without end and keeps its overshoot.
             if (phaseLeft > Math.PI * 2.0)
             {
