@@ -25,19 +25,19 @@ public class SpiralChanger : MonoBehaviour
         {
             BuildSpiralsArray();
             activechild = 0;
-            spirals[activechild].SetActive(value: true);
+            spirals[activechild].SetActive(true);
         }
         // This overwrites the serialized reference; when no fader is found, changes happen
         // instantly.
-        ScreenFader = UnityEngine.Object.FindObjectOfType<ScreenFader>();
+        ScreenFader = FindObjectOfType<ScreenFader>();
     }
 
     private void BuildSpiralsArray()
     {
-        int childCount = base.transform.childCount;
+        int childCount = transform.childCount;
         for (int i = 0; i < childCount; i++)
         {
-            spirals.Add(base.transform.GetChild(i).gameObject);
+            spirals.Add(transform.GetChild(i).gameObject);
         }
     }
 
@@ -79,7 +79,7 @@ public class SpiralChanger : MonoBehaviour
 
     private void ChangeSpiral(int modifier)
     {
-        spirals[activechild].SetActive(value: false);
+        spirals[activechild].SetActive(false);
         activechild += modifier;
         // The index wraps in both directions, so Previous from 0 goes to the last child.
         if (activechild < 0)
@@ -90,7 +90,7 @@ public class SpiralChanger : MonoBehaviour
         {
             activechild = 0;
         }
-        spirals[activechild].SetActive(value: true);
+        spirals[activechild].SetActive(true);
         if (ScreenFader != null)
         {
             ScreenFader.FadeIn(0.125f, delegate
@@ -110,28 +110,28 @@ public class SpiralChanger : MonoBehaviour
         {
             BuildSpiralsArray();
         }
-        string text = prefabName.ToLowerInvariant();
-        int num = -1;
+        string lowerName = prefabName.ToLowerInvariant();
+        int matchIndex = -1;
         for (int i = 0; i < spirals.Count; i++)
         {
-            if (spirals[i].name.ToLowerInvariant().Equals(text))
+            if (spirals[i].name.ToLowerInvariant().Equals(lowerName))
             {
-                num = i;
-                spirals[num].SetActive(value: true);
+                matchIndex = i;
+                spirals[matchIndex].SetActive(true);
                 activechild = i;
                 continue;
             }
-            spirals[i].SetActive(value: false);
+            spirals[i].SetActive(false);
         }
         // When no name matches, the last active spiral is shown again, or the first one if none
         // was chosen yet.
-        if (num == -1)
+        if (matchIndex == -1)
         {
             if (activechild == -1)
             {
                 activechild = 0;
             }
-            spirals[activechild].SetActive(value: true);
+            spirals[activechild].SetActive(true);
         }
     }
 }
