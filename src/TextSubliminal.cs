@@ -35,15 +35,15 @@ public class TextSubliminal : Subliminal
     private void Start()
     {
         DOTween.Init();
-        originalScale = base.transform.localScale;
+        originalScale = transform.localScale;
         switch (RenderMode)
         {
         case Mode.Mode_GuiCanvas:
             // Text starts hidden until Appear is called.
-            base.gameObject.GetComponentInChildren<CanvasGroup>().alpha = 0f;
+            gameObject.GetComponentInChildren<CanvasGroup>().alpha = 0f;
             break;
         case Mode.Mode_3dMesh:
-            base.gameObject.GetComponentInChildren<TextMeshPro>().alpha = 0f;
+            gameObject.GetComponentInChildren<TextMeshPro>().alpha = 0f;
             break;
         }
     }
@@ -60,9 +60,9 @@ public class TextSubliminal : Subliminal
 
     public void Appear(float fadeIn, float stay, float fadeout)
     {
-        float num = Random.Range(minScale, maxScale);
+        float scale = Random.Range(minScale, maxScale);
         // The scale comes from the original scale, so repeated calls do not add up.
-        base.transform.localScale = originalScale * num;
+        transform.localScale = originalScale * scale;
         // Negative durations are clamped to zero.
         fadeIn = Mathf.Max(0f, fadeIn);
         stay = Mathf.Max(0f, stay);
@@ -71,7 +71,7 @@ public class TextSubliminal : Subliminal
         {
         case Mode.Mode_GuiCanvas:
         {
-            CanvasGroup canvasGroup = base.gameObject.GetComponentInChildren<CanvasGroup>();
+            CanvasGroup canvasGroup = gameObject.GetComponentInChildren<CanvasGroup>();
             DOTween.To(() => canvasGroup.alpha, delegate(float x)
             {
                 canvasGroup.alpha = x;
@@ -86,7 +86,7 @@ public class TextSubliminal : Subliminal
         }
         case Mode.Mode_3dMesh:
         {
-            TextMeshPro textmeshpro = base.gameObject.GetComponentInChildren<TextMeshPro>();
+            TextMeshPro textmeshpro = gameObject.GetComponentInChildren<TextMeshPro>();
             DOTween.To(() => textmeshpro.alpha, delegate(float x)
             {
                 textmeshpro.alpha = x;
@@ -105,7 +105,7 @@ public class TextSubliminal : Subliminal
         // Only the 3D mesh mode takes text here; in canvas mode this call does nothing.
         if (RenderMode == Mode.Mode_3dMesh)
         {
-            base.gameObject.GetComponentInChildren<TextMeshPro>().text = lineText;
+            gameObject.GetComponentInChildren<TextMeshPro>().text = lineText;
         }
     }
 
