@@ -163,7 +163,7 @@ public class TextSubliminalsManager : MonoBehaviour {
 
         // Starts at the current count, so calling this again only adds the missing texts.
         for (int i = SublimTexts.Count; i < SublimTextsToSpawn; i++) {
-            var newSubTex = (GameObject)TorradorSceneManager.GetInstance().InstantiateSceneObject(SublimTextPrefab,
+            var newSubTex = TorradorSceneManager.GetInstance().InstantiateSceneObject(SublimTextPrefab,
                 Vector3.zero, Quaternion.identity);
             // Parenting to the camera keeps the texts at a fixed offset in the viewer's field of
             // view.
