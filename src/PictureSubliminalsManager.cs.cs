@@ -105,10 +105,10 @@ public class PictureSubliminalManager : MonoBehaviour
 
     private void CheckAndIncreasePoolSize()
     {
-        float num = (FadeInTime + FadeOutTime + Mathf.Max(StayTimeMax, StayTime)) / Interval;
-        if ((int)(num + 1f) > SublimPicsToSpawn)
+        float neededPics = (FadeInTime + FadeOutTime + Mathf.Max(StayTimeMax, StayTime)) / Interval;
+        if ((int)(neededPics + 1f) > SublimPicsToSpawn)
         {
-            SublimPicsToSpawn = (int)(num + 1f);
+            SublimPicsToSpawn = (int)(neededPics + 1f);
             SpawnSublimanalPictures();
         }
     }
@@ -198,7 +198,7 @@ public class PictureSubliminalManager : MonoBehaviour
 
         if (UnityEngine.Random.Range(0, 2) == 1)
         {
-            result.y = 0f - result.y;
+            result.y = -result.y;
         }
 
         return result;
