@@ -221,7 +221,7 @@ public class HypnoScriptPresenter : MonoBehaviour
         {
             HypnoText.gameObject.SetActive(true);
         }
-        this.isRunning = true;
+        isRunning = true;
         LoadScriptLine();
     }
 
@@ -307,9 +307,9 @@ public class HypnoScriptPresenter : MonoBehaviour
         // duration is not timed.
         if (currentLineIndex >= parsedScriptLines.Count-1)
         {
-            this.isRunning = false;
+            isRunning = false;
         }
-        if (!this.isRunning)
+        if (!isRunning)
             return;
 
         timer += (decimal)Time.deltaTime;
@@ -396,13 +396,13 @@ public class HypnoScriptPresenter : MonoBehaviour
         }
         // Replaces the parsed lines but does not restart playback. The caller must still call
         // StartSession or RestartScript.
-        this.ParseScriptLinesAlt(scriptLines.ToArray());
+        ParseScriptLinesAlt(scriptLines.ToArray());
         return true;
     }
 
     public bool UseHardcodedSessionText = false;
 
     public void LoadHardCodedSession() {
-        this.ParseScriptLines();
+        ParseScriptLines();
     }
 }

@@ -162,7 +162,7 @@ public class SessionManager : MonoBehaviour
 
         //very special: text script
         var usehypnomeplus = !string.IsNullOrEmpty(data.textScript);
-        this.HypnoScript.gameObject.SetActive(usehypnomeplus);
+        HypnoScript.gameObject.SetActive(usehypnomeplus);
         if (usehypnomeplus)
         {
             hypnoScriptLoaded = HypnoScript.InitWithTextScript(data.textScript);
