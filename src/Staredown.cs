@@ -99,17 +99,17 @@ public class Staredown : MonoBehaviour, iSettingsDependency
         DebugUseMouse = customParent == null;
         if (DebugUseMouse)
         {
-            GameObject gameObject = GameObject.FindGameObjectWithTag("Player");
-            if (gameObject != null)
+            GameObject player = GameObject.FindGameObjectWithTag("Player");
+            if (player != null)
             {
-                customParent = gameObject.transform;
+                customParent = player.transform;
             }
         }
-        base.transform.parent = customParent;
-        base.transform.localPosition = Vector3.zero;
-        base.transform.localEulerAngles = Vector3.zero;
+        transform.parent = customParent;
+        transform.localPosition = Vector3.zero;
+        transform.localEulerAngles = Vector3.zero;
         _showLaser = showLaser;
-        base.gameObject.SetActive(value: true);
+        gameObject.SetActive(true);
     }
 
     private void OnEnable()
@@ -122,10 +122,9 @@ public class Staredown : MonoBehaviour, iSettingsDependency
         if (customParent == null)
         {
             DebugUseMouse = true;
-            Camera main = Camera.main;
-            base.transform.parent = main.transform;
-            base.transform.localPosition = Vector3.zero;
-            base.transform.localEulerAngles = Vector3.zero;
+            transform.parent = Camera.main.transform;
+            transform.localPosition = Vector3.zero;
+            transform.localEulerAngles = Vector3.zero;
         }
         ReloadPlayerSettings();
     }
@@ -164,19 +163,19 @@ public class Staredown : MonoBehaviour, iSettingsDependency
 
     private void HandleRaycastingInput()
     {
-        Ray ray = new Ray(base.transform.position, base.transform.forward);
-        Debug.DrawRay(base.transform.position, base.transform.forward * 10f);
+        Ray ray = new Ray(transform.position, transform.forward);
+        Debug.DrawRay(transform.position, transform.forward * 10f);
         RaycastHit hitInfo = default(RaycastHit);
         bool clickInput = GetClickInput();
-        iVrGui iVrGui = null;
-        List<GameObject> list = null;
+        iVrGui hitVrGuiObject = null;
+        List<GameObject> hitObjects = null;
         if (DebugUseMouse)
         {
-            list = CuiRaycaster.GetObjectsUnderScreenPos(Input.mousePosition);
+            hitObjects = CuiRaycaster.GetObjectsUnderScreenPos(Input.mousePosition);
         }
         else
         {
-            list = CuiRaycaster.GetObjectsHitByRay(ray);
+            hitObjects = CuiRaycaster.GetObjectsHitByRay(ray);
             if (Physics.Raycast(ray, out hitInfo, MaxDistance, LayerMask))
             {
                 // InFrontModifier moves the pointer along the surface normal so that it does not
@@ -187,9 +186,8 @@ public class Staredown : MonoBehaviour, iSettingsDependency
                 {
                     if (!Laser.gameObject.activeInHierarchy)
                     {
-                        Laser.gameObject.SetActive(value: true);
+                        Laser.gameObject.SetActive(true);
                     }
-                    _ = (Pointer.position - base.transform.position).magnitude;
                     Laser.position = Pointer.position;
                 }
             }
@@ -200,23 +198,22 @@ public class Staredown : MonoBehaviour, iSettingsDependency
                 Pointer.localRotation = Quaternion.identity;
                 if (Laser.gameObject.activeInHierarchy)
                 {
-                    Laser.gameObject.SetActive(value: false);
+                    Laser.gameObject.SetActive(false);
                 }
             }
         }
         // The first hit object that carries an iVrGui wins.
-        foreach (GameObject item in list)
+        foreach (GameObject hitObject in hitObjects)
         {
-            iVrGui = item.GetComponent<iVrGui>();
-            if (iVrGui != null)
+            hitVrGuiObject = hitObject.GetComponent<iVrGui>();
+            if (hitVrGuiObject != null)
             {
                 break;
             }
         }
-        iVrGui iVrGui2 = iVrGui;
-        if (iVrGui2 != null)
+        if (hitVrGuiObject != null)
         {
-            if (iVrGui2 == currentVrGuiObject)
+            if (hitVrGuiObject == currentVrGuiObject)
             {
                 // The dwell timer counts down only while the same object stays under the gaze, and
                 // only until that object has been activated once.
@@ -246,7 +243,7 @@ public class Staredown : MonoBehaviour, iSettingsDependency
                     clearCurrentGuiObject();
                 }
                 lastSelectionThroughCursorNavigation = false;
-                currentVrGuiObject = iVrGui2;
+                currentVrGuiObject = hitVrGuiObject;
                 currentVrGuiObject.OnGazeEnter();
                 if (UseGazing && currentVrGuiObject.IsGazeActivatable())
                 {
@@ -275,97 +272,96 @@ public class Staredown : MonoBehaviour, iSettingsDependency
         {
             return false;
         }
-        float axis = Input.GetAxis("Horizontal");
-        float axis2 = Input.GetAxis("Vertical");
-        if (!(Mathf.Abs(axis) > 0f) && !(Mathf.Abs(axis2) > 0f))
+        float horizontal = Input.GetAxis("Horizontal");
+        float vertical = Input.GetAxis("Vertical");
+        if (!(Mathf.Abs(horizontal) > 0f) && !(Mathf.Abs(vertical) > 0f))
         {
             return false;
         }
-        RectTransform[] array = Object.FindObjectsOfType<RectTransform>();
-        List<RectTransform> list = new List<RectTransform>();
-        RectTransform[] array2 = array;
-        foreach (RectTransform rectTransform in array2)
+        RectTransform[] rectTransforms = Object.FindObjectsOfType<RectTransform>();
+        List<RectTransform> eligibleRectTransforms = new List<RectTransform>();
+        foreach (RectTransform rectTransform in rectTransforms)
         {
             // Elements with VrGuiGazeOver are left out of keyboard navigation.
             if (rectTransform.GetComponent<iVrGui>() != null && rectTransform.GetComponent<VrGuiGazeOver>() == null)
             {
-                list.Add(rectTransform);
+                eligibleRectTransforms.Add(rectTransform);
             }
         }
-        if (list.Count < 1)
+        if (eligibleRectTransforms.Count < 1)
         {
             return false;
         }
-        MonoBehaviour monoBehaviour = currentVrGuiObject as MonoBehaviour;
+        MonoBehaviour currentBehaviour = currentVrGuiObject as MonoBehaviour;
         // A selection that is destroyed or inactive is dropped, so the search starts from the
         // screen edge.
-        if (monoBehaviour == null || !monoBehaviour.gameObject.activeInHierarchy)
+        if (currentBehaviour == null || !currentBehaviour.gameObject.activeInHierarchy)
         {
             currentVrGuiObject = null;
-            monoBehaviour = null;
+            currentBehaviour = null;
         }
-        if (list.Count == 1)
+        if (eligibleRectTransforms.Count == 1)
         {
-            SelectByKeyboard(list[0]);
+            SelectByKeyboard(eligibleRectTransforms[0]);
             return false;
         }
-        Canvas componentInParent = list[0].GetComponentInParent<Canvas>();
-        if (componentInParent == null)
+        Canvas canvas = eligibleRectTransforms[0].GetComponentInParent<Canvas>();
+        if (canvas == null)
         {
             return false;
         }
-        Transform transform = componentInParent.transform;
+        Transform canvasTransform = canvas.transform;
         Vector3 referenceVector = default(Vector3);
-        if (monoBehaviour != null && monoBehaviour.gameObject.activeInHierarchy)
+        if (currentBehaviour != null && currentBehaviour.gameObject.activeInHierarchy)
         {
-            referenceVector = transform.InverseTransformPoint(monoBehaviour.transform.position);
+            referenceVector = canvasTransform.InverseTransformPoint(currentBehaviour.transform.position);
         }
-        else if (axis2 < 0f)
+        else if (vertical < 0f)
         {
             referenceVector = new Vector3(0f, 10000f, 0f);
         }
-        else if (axis2 > 0f)
+        else if (vertical > 0f)
         {
             referenceVector = new Vector3(0f, -10000f, 0f);
         }
-        else if (axis < 0f)
+        else if (horizontal < 0f)
         {
             referenceVector = new Vector3(10000f, 0f, 0f);
         }
-        else if (axis > 0f)
+        else if (horizontal > 0f)
         {
             referenceVector = new Vector3(-10000f, 0f, 0f);
         }
-        int num = FindIndexOfNearestViaKeyboard(list, transform, axis2, referenceVector, axis);
+        int nearestIndex = FindIndexOfNearestViaKeyboard(eligibleRectTransforms, canvasTransform, vertical, referenceVector, horizontal);
         // With no candidate in that direction, the search runs again from the far edge, which
         // gives wrap-around.
-        if (num < 0)
+        if (nearestIndex < 0)
         {
             Debug.Log("wrapping around");
-            if (axis2 < 0f)
+            if (vertical < 0f)
             {
                 referenceVector = new Vector3(0f, 10000f, 0f);
             }
-            else if (axis2 > 0f)
+            else if (vertical > 0f)
             {
                 referenceVector = new Vector3(0f, -10000f, 0f);
             }
-            else if (axis < 0f)
+            else if (horizontal < 0f)
             {
                 referenceVector = new Vector3(10000f, 0f, 0f);
             }
-            else if (axis > 0f)
+            else if (horizontal > 0f)
             {
                 referenceVector = new Vector3(-10000f, 0f, 0f);
             }
-            num = FindIndexOfNearestViaKeyboard(list, transform, axis2, referenceVector, axis);
-            if (num < 0)
+            nearestIndex = FindIndexOfNearestViaKeyboard(eligibleRectTransforms, canvasTransform, vertical, referenceVector, horizontal);
+            if (nearestIndex < 0)
             {
                 Debug.Log("warpping did not help");
-                num = 0;
+                nearestIndex = 0;
             }
         }
-        SelectByKeyboard(list[num]);
+        SelectByKeyboard(eligibleRectTransforms[nearestIndex]);
         return false;
     }
 
@@ -373,53 +369,53 @@ public class Staredown : MonoBehaviour, iSettingsDependency
     /// Positions are in canvas space, and distance along the cross axis is weighted three times, so
     /// elements in line with the movement are preferred.
     /// </summary>
-    private static int FindIndexOfNearestViaKeyboard(List<RectTransform> eligibleRectTransforms, Transform canvasTransform, float yInput, Vector3 referenceVector3, float xInput)
+    private static int FindIndexOfNearestViaKeyboard(List<RectTransform> eligibleRectTransforms, Transform canvasTransform, float yInput, Vector3 referenceVector, float xInput)
     {
-        float num = int.MaxValue;
+        float nearestDistance = int.MaxValue;
         int result = -1;
         for (int i = 0; i < eligibleRectTransforms.Count; i++)
         {
-            Vector3 vector = canvasTransform.InverseTransformPoint(eligibleRectTransforms[i].position);
-            Vector2 vector2 = default(Vector2);
-            vector2.x = referenceVector3.x - vector.x;
-            vector2.y = referenceVector3.y - vector.y;
+            Vector3 position = canvasTransform.InverseTransformPoint(eligibleRectTransforms[i].position);
+            Vector2 offset = default(Vector2);
+            offset.x = referenceVector.x - position.x;
+            offset.y = referenceVector.y - position.y;
             if (yInput < 0f)
             {
-                if (vector2.y <= 0f)
+                if (offset.y <= 0f)
                 {
                     continue;
                 }
-                vector2.x *= 3f;
+                offset.x *= 3f;
             }
             else if (yInput > 0f)
             {
-                if (vector2.y >= 0f)
+                if (offset.y >= 0f)
                 {
                     continue;
                 }
-                vector2.x *= 3f;
+                offset.x *= 3f;
             }
             else if (xInput < 0f)
             {
-                if (vector2.x <= 0f)
+                if (offset.x <= 0f)
                 {
                     continue;
                 }
-                vector2.y *= 3f;
+                offset.y *= 3f;
             }
             else
             {
-                if (!(xInput > 0f) || vector2.x >= 0f)
+                if (!(xInput > 0f) || offset.x >= 0f)
                 {
                     continue;
                 }
-                vector2.y *= 3f;
+                offset.y *= 3f;
             }
             // On equal distances the later index wins.
-            if (!(num < vector2.magnitude))
+            if (!(nearestDistance < offset.magnitude))
             {
                 result = i;
-                num = vector2.magnitude;
+                nearestDistance = offset.magnitude;
             }
         }
         return result;
@@ -427,8 +423,8 @@ public class Staredown : MonoBehaviour, iSettingsDependency
 
     private void SearchForCuiRaycaster()
     {
-        CurvedUIRaycaster[] array = Object.FindObjectsOfType<CurvedUIRaycaster>();
-        foreach (CurvedUIRaycaster curvedUIRaycaster in array)
+        CurvedUIRaycaster[] raycasters = Object.FindObjectsOfType<CurvedUIRaycaster>();
+        foreach (CurvedUIRaycaster curvedUIRaycaster in raycasters)
         {
             if (curvedUIRaycaster.enabled)
             {
@@ -462,21 +458,21 @@ public class Staredown : MonoBehaviour, iSettingsDependency
         currentVrGuiObject = eligibleRectTransform.GetComponent<iVrGui>();
         currentVrGuiObject.OnGazeEnter();
         lastSelectionThroughCursorNavigation = true;
-        ScrollRect componentInParent = eligibleRectTransform.GetComponentInParent<ScrollRect>();
-        if (componentInParent == null)
+        ScrollRect scrollRect = eligibleRectTransform.GetComponentInParent<ScrollRect>();
+        if (scrollRect == null)
         {
             return;
         }
         // Turns the element's offset inside the content into a normalized scroll value that is
         // inverted and clamped to 0..1, because 1 means the top.
-        float num = 0f - eligibleRectTransform.localPosition.y - eligibleRectTransform.rect.height;
+        float elementOffset = -eligibleRectTransform.localPosition.y - eligibleRectTransform.rect.height;
         // When the content is no taller than the viewport, this is zero or negative and the
         // division does not give a usable ratio.
-        float num2 = componentInParent.content.rect.size.y - componentInParent.viewport.rect.height;
-        float num3 = num / num2;
-        num3 = Mathf.Min(1f, Mathf.Max(0f, 1f - num3));
-        Debug.Log("Trying to scroll to position: " + num3 + "(Debug values: " + -num + " / " + num2 + ")");
-        componentInParent.verticalNormalizedPosition = num3;
+        float scrollableHeight = scrollRect.content.rect.size.y - scrollRect.viewport.rect.height;
+        float scrollPosition = elementOffset / scrollableHeight;
+        scrollPosition = Mathf.Min(1f, Mathf.Max(0f, 1f - scrollPosition));
+        Debug.Log("Trying to scroll to position: " + scrollPosition + "(Debug values: " + -elementOffset + " / " + scrollableHeight + ")");
+        scrollRect.verticalNormalizedPosition = scrollPosition;
     }
 
     private bool GetClickInput()
@@ -501,8 +497,8 @@ public class Staredown : MonoBehaviour, iSettingsDependency
     private void UpdateGazeProgressVisuals()
     {
         // The cutoff stays at least 0.04, so a completed ring never reaches 0.
-        float num = Mathf.Min(1f, Mathf.Max(1f - gazeProgress, 0.04f));
-        gazeProgressRenderer.material.SetFloat("_Cutoff", num);
+        float cutoff = Mathf.Min(1f, Mathf.Max(1f - gazeProgress, 0.04f));
+        gazeProgressRenderer.material.SetFloat("_Cutoff", cutoff);
     }
 
     /// <summary>
@@ -510,9 +506,9 @@ public class Staredown : MonoBehaviour, iSettingsDependency
     /// </summary>
     public void ReloadPlayerSettings()
     {
-        int defaultValue = (UseGazing ? 1 : 0);
-        int @int = PlayerPrefs.GetInt(SettingsUiManager.gazeButtonsPrefString, defaultValue);
-        UseGazing = @int > 0 && !DebugUseMouse;
+        int defaultValue = UseGazing ? 1 : 0;
+        int gazeButtonsPref = PlayerPrefs.GetInt(SettingsUiManager.gazeButtonsPrefString, defaultValue);
+        UseGazing = gazeButtonsPref > 0 && !DebugUseMouse;
     }
 
     private void UpdateGazingPointerVisibility(bool isVisible)
@@ -525,7 +521,7 @@ public class Staredown : MonoBehaviour, iSettingsDependency
         isActivated = b;
         if (!b && Laser.gameObject.activeInHierarchy)
         {
-            Laser.gameObject.SetActive(value: false);
+            Laser.gameObject.SetActive(false);
         }
     }
 }
