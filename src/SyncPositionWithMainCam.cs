@@ -17,18 +17,18 @@ public class SyncPositionWithMainCam : MonoBehaviour
         {
             MainCam = Camera.main;
         }
-        offsetPos = base.transform.localPosition;
+        offsetPos = transform.localPosition;
     }
 
     private void Update()
     {
         Vector3 localPosition = offsetPos;
-        if (!(MainCam == null))
+        if (MainCam != null)
         {
-            Vector3 localPosition2 = MainCam.transform.localPosition;
-            localPosition.x = offsetPos.x + localPosition2.x;
-            localPosition.z = offsetPos.z + localPosition2.z;
-            base.transform.localPosition = localPosition;
+            Vector3 camLocalPosition = MainCam.transform.localPosition;
+            localPosition.x = offsetPos.x + camLocalPosition.x;
+            localPosition.z = offsetPos.z + camLocalPosition.z;
+            transform.localPosition = localPosition;
         }
     }
 }

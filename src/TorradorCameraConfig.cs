@@ -10,16 +10,16 @@ public class TorradorCameraConfig : MonoBehaviour
 
     void OnEnable()
     {
-        MonoBehaviour[] brain = gameObject.GetComponents<MonoBehaviour>();
-        if (brain == null || brain.Length == 0)
+        MonoBehaviour[] behaviours = gameObject.GetComponents<MonoBehaviour>();
+        if (behaviours == null || behaviours.Length == 0)
         {
             return;
         }
-        for (int i = 0; i < brain.Length; i++)
+        for (int i = 0; i < behaviours.Length; i++)
         {
-            if (brain[i].enabled && brain[i] != this)
+            if (behaviours[i].enabled && behaviours[i] != this)
             {
-                brain[i].enabled = false;
+                behaviours[i].enabled = false;
             }
         }
 
@@ -42,13 +42,13 @@ public class TorradorCameraConfig : MonoBehaviour
         mainCamera.fieldOfView = thisCamera.fieldOfView;
 
 
-        TorradorVrManager mmvmgr = FindObjectOfType<TorradorVrManager>();
+        TorradorVrManager vrManager = FindObjectOfType<TorradorVrManager>();
 
-        if (vrDependentFov > 0 && mmvmgr.CurrentVrPlatform != TorradorVrManager.VrPlatform.NONE)
+        if (vrDependentFov > 0 && vrManager.CurrentVrPlatform != TorradorVrManager.VrPlatform.NONE)
         {
 
         }
-        else if (nonVrDependentFov > 0 && mmvmgr.CurrentVrPlatform == TorradorVrManager.VrPlatform.NONE)
+        else if (nonVrDependentFov > 0 && vrManager.CurrentVrPlatform == TorradorVrManager.VrPlatform.NONE)
         {
 
         }
