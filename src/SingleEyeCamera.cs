@@ -16,6 +16,6 @@ public class SingleEyeCamera : MonoBehaviour
     private void Start()
     {
         // Any value other than Left maps to the right eye.
-        GetComponent<Camera>().stereoTargetEye = ((RenderOnlyToEye != 0) ? StereoTargetEyeMask.Right : StereoTargetEyeMask.Left);
+        GetComponent<Camera>().stereoTargetEye = (RenderOnlyToEye != Eye.Left) ? StereoTargetEyeMask.Right : StereoTargetEyeMask.Left;
     }
 }
