@@ -63,12 +63,12 @@ public class VrHandRepresentation : MonoBehaviour {
 	}
 
 	public bool IsVisible () {
-		return this.visible;
+		return visible;
 	}
 
 	public void SetVisibility (bool newValue) {
-		this.visible = newValue;
-		if (this.visible) {
+		visible = newValue;
+		if (visible) {
 			// Forced so the matching root is reactivated after a hide.
 			RefreshRepresentation (true);
 		}
