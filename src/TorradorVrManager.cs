@@ -644,12 +644,12 @@ public class TorradorVrManager : MonoBehaviour
     {
         // Fire triggers on release (Up), not on press.
         bool fireKey = Input.GetButtonUp("Fire1");
-        bool fireKey2 = false;
+        bool vrFireKey = false;
         switch (_vrPlatform)
         {
             case VrPlatform.OCULUS:
-                fireKey2 = _oculusTriggerLeftUp || _oculusTriggerRightUp;
-                if (fireKey2)
+                vrFireKey = _oculusTriggerLeftUp || _oculusTriggerRightUp;
+                if (vrFireKey)
                 {
                     // When both triggers release in the same frame, the left hand is recorded.
                     lastInputHand = _oculusTriggerLeftUp ? Hand.LEFT : Hand.RIGHT;
@@ -657,27 +657,27 @@ public class TorradorVrManager : MonoBehaviour
                 }
                 break;
             case VrPlatform.MIXED_REALITY:
-                fireKey2 = _mixedRealityTriggerLeftUp || _mixedRealityTriggerRightUp;
-                if (fireKey2)
+                vrFireKey = _mixedRealityTriggerLeftUp || _mixedRealityTriggerRightUp;
+                if (vrFireKey)
                 {
                     lastInputHand = _mixedRealityTriggerLeftUp ? Hand.LEFT : Hand.RIGHT;
                     UpdateMainHand();
                 }
                 break;
             case VrPlatform.VIVE:
-                fireKey2 = _viveTriggerLeftUp || _viveTriggerRightUp;
-                if (fireKey2)
+                vrFireKey = _viveTriggerLeftUp || _viveTriggerRightUp;
+                if (vrFireKey)
                 {
                     lastInputHand = _viveTriggerLeftUp ? Hand.LEFT : Hand.RIGHT;
                     UpdateMainHand();
                 }
                 break;
             case VrPlatform.DAYDREAM:
-                fireKey2 = Input.GetButtonUp("Daydream_TpPress");
+                vrFireKey = Input.GetButtonUp("Daydream_TpPress");
                 break;
         }
 
-        return fireKey || fireKey2 ;
+        return fireKey || vrFireKey ;
     }
     
     public void ShowControllers(bool newValue)
