@@ -124,7 +124,7 @@ public class TorradorSceneManager : MonoBehaviour
     }
 
     //just after unload, so we are doing load now
-    private void SceneManagerOnSceneUnloaded(Scene arg0)
+    private void SceneManagerOnSceneUnloaded(Scene scene)
     {
         LoadNextScene();
     }
@@ -144,11 +144,11 @@ public class TorradorSceneManager : MonoBehaviour
 
     private void AddAllNewSceneObjects(string sceneName)
     {
-        foreach (var VARIABLE in FindSceneObjects(sceneName))
+        foreach (var sceneObject in FindSceneObjects(sceneName))
         {
             // Weak references let destroyed or collected objects drop out without this list
             // keeping them alive.
-            SceneObjects.Add(new WeakReference(VARIABLE));
+            SceneObjects.Add(new WeakReference(sceneObject));
         }
 
     }
@@ -171,7 +171,7 @@ public class TorradorSceneManager : MonoBehaviour
     }
    
     //just after load, we need to get rid of canvas
-    private void SceneManagerOnSceneLoaded(Scene arg0, LoadSceneMode arg1)
+    private void SceneManagerOnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
         // Load events outside a transition, such as other additive loads, are ignored.
         if (!sceneProgression)
