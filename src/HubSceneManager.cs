@@ -31,9 +31,9 @@ public class HubSceneManager : MonoBehaviour
         CustomSession sess = FindObjectOfType<CustomSession>();
         if (sess == null)
         {
-            GameObject gd = new GameObject();
-            gd.AddComponent<CustomSession>();
-            sess = gd.GetComponent<CustomSession>();
+            GameObject sessionObject = new GameObject();
+            sessionObject.AddComponent<CustomSession>();
+            sess = sessionObject.GetComponent<CustomSession>();
         }
         sess.sessionfile = sessionName;
 
