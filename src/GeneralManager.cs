@@ -40,9 +40,9 @@ public class GeneralManager : MonoBehaviour
     {
        // The coroutine runs on this persistent object, so the download carries on across scene
        // changes.
-       StartCoroutine(TestDownload());
+       StartCoroutine(DownloadLegalTextFile());
     }
-    private IEnumerator TestDownload()
+    private IEnumerator DownloadLegalTextFile()
     {
         // The request is disposed only after the file is written and the legal UI has been
         // refreshed.
@@ -61,10 +61,10 @@ public class GeneralManager : MonoBehaviour
             //when there, save it to file
             File.WriteAllBytes(Application.persistentDataPath + "/legal.txt", www.bytes);
             //update the legal UI text in the options menu if currently showing
-            ImpressManager im = FindObjectOfType<ImpressManager>();
-            if (im != null && im.gameObject.activeInHierarchy)
+            ImpressManager impressManager = FindObjectOfType<ImpressManager>();
+            if (impressManager != null && impressManager.gameObject.activeInHierarchy)
             {               
-                im.ReloadImpress();
+                impressManager.ReloadImpress();
             }
         }
     }
