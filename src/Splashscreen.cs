@@ -25,11 +25,11 @@ public class Splashscreen : MonoBehaviour
         // Gaze selection is switched off so the splash cannot be clicked through.
         if (GazerObject == null)
         {
-            GazerObject = Object.FindObjectOfType<Staredown>();
+            GazerObject = FindObjectOfType<Staredown>();
         }
         if (GazerObject != null)
         {
-            GazerObject.SetActive(b: false);
+            GazerObject.SetActive(false);
         }
         DOTween.Init();
         // A fade-in of 1 second to full alpha serves as the countdown that ends in
