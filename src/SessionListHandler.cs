@@ -43,9 +43,9 @@ public class SessionListHandler : MonoBehaviour
             var sessionContainer = newListItem.GetComponent<SessionContainer>();
             sessionContainer.session = desc;
 
-            var imageComponent = (Image)newListItem.transform.Find("Image").GetComponent<Image>();
+            var imageComponent = newListItem.transform.Find("Image").GetComponent<Image>();
             imageComponent.sprite = desc.Icon;
-            var buttonText = (TextMeshProUGUI)newListItem.GetComponentInChildren<TextMeshProUGUI>();
+            var buttonText = newListItem.GetComponentInChildren<TextMeshProUGUI>();
             buttonText.text = desc.Title;
         }
         yield return null;
@@ -63,7 +63,7 @@ public class SessionListHandler : MonoBehaviour
 
     private IEnumerator LoadSessionList()
     {
-        sessionList = new List<SessionContainer.SessionDescriptor>(); ;
+        sessionList = new List<SessionContainer.SessionDescriptor>();
         yield return null;
 
         //load the hardcoded sessions
@@ -140,8 +140,7 @@ public class SessionListHandler : MonoBehaviour
                         //this stream is no longer needed
                         file.Close();
 
-                        var referenceHandler = new SessionContainer.SessionDescriptor();
-                        var sessiondescr = referenceHandler;
+                        var sessiondescr = new SessionContainer.SessionDescriptor();
                         sessiondescr.isStandAloneScene = false;
                         sessiondescr.Title = data.Name;
                         sessiondescr.Description = data.Description;
