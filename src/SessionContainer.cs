@@ -11,10 +11,10 @@ public class SessionContainer : MonoBehaviour
 
     public SessionContainer(Session sessionInfos)
     {
-        this.session = new SessionDescriptor();
-        this.session.Title = sessionInfos.Name;
-        this.session.Description = sessionInfos.Description;
-        this.session.filename = string.Empty;
+        session = new SessionDescriptor();
+        session.Title = sessionInfos.Name;
+        session.Description = sessionInfos.Description;
+        session.filename = string.Empty;
     }
 
     [System.Serializable]

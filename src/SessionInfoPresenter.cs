@@ -54,7 +54,7 @@ public class SessionInfoPresenter : MonoBehaviour
 
     public void SetInfo(SessionContainer.SessionDescriptor info)
     {
-        this.session = info;
+        session = info;
         titleText.text = info.Title;
         descriptionText.text = info.Description;
         iconImage.sprite = info.Icon;
@@ -169,7 +169,7 @@ public class SessionInfoPresenter : MonoBehaviour
 
     public void OnDeleteButton(SessionDeleteInfoPresenter sdip)
     {
-        sdip.SetInfo(this.session);
+        sdip.SetInfo(session);
     }
 
     public void UpdateOverrideToggle()
