@@ -45,7 +45,7 @@ public class SessionFileBrowseManager : MonoBehaviour
         OpenResultStatus.gameObject.SetActive(false);
         NoPermissionText.gameObject.SetActive(false);
         SetStartingDirectory();
-        this.ScanFiles();
+        ScanFiles();
         StartCoroutine(ListFiles());
     }
 
@@ -53,7 +53,7 @@ public class SessionFileBrowseManager : MonoBehaviour
     {
         // A listing still adding buttons would add them after the new list's clear.
         StopAllCoroutines();
-        this.ScanFiles();
+        ScanFiles();
         StartCoroutine(ListFiles());
     }
 
@@ -103,10 +103,10 @@ public class SessionFileBrowseManager : MonoBehaviour
             
             if(existingCoreFiles != null)
             {
-                    foreach (var c in existingCoreFiles)
+                    foreach (var coreFile in existingCoreFiles)
                     {
-                        var con = Path.GetFileNameWithoutExtension(c);
-                        if (name.Equals(con, StringComparison.InvariantCultureIgnoreCase))
+                        var coreName = Path.GetFileNameWithoutExtension(coreFile);
+                        if (name.Equals(coreName, StringComparison.InvariantCultureIgnoreCase))
                         {
                             alreadyOpened = true;
                         }
@@ -157,9 +157,9 @@ public class SessionFileBrowseManager : MonoBehaviour
         }
     }
 
-    private void UpdateStatus(string p0)
+    private void UpdateStatus(string status)
     {
-        OpenResultStatus.text = "Status: " + p0;
+        OpenResultStatus.text = "Status: " + status;
     }
 
     private void SetStartingDirectory()
