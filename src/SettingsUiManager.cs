@@ -86,7 +86,7 @@ public class SettingsUiManager : MonoBehaviour
     {
         PlayerPrefs.SetInt(gazeButtonsPrefString, GazeButtonsToggle.IsOn ? 1 : 0);
 
-        this.SendSettingsEventToClass<Staredown>();
+        SendSettingsEventToClass<Staredown>();
         ReloadToggleStates();
     }
 
@@ -121,19 +121,19 @@ public class SettingsUiManager : MonoBehaviour
     public void SetPositionUpright()
     {
         PlayerPrefs.SetInt(PositionAnglePrefString, PositionAngleUpright);
-        this.SendSettingsEventToClass<PositionHandler>();
+        SendSettingsEventToClass<PositionHandler>();
     }
 
     public void SetPositionLaidback()
     {
         PlayerPrefs.SetInt(PositionAnglePrefString, PositionAngleLaidback);
-        this.SendSettingsEventToClass<PositionHandler>();
+        SendSettingsEventToClass<PositionHandler>();
     }
 
     public void SetPositionBed()
     {
         PlayerPrefs.SetInt(PositionAnglePrefString, PositionAngleBed);
-        this.SendSettingsEventToClass<PositionHandler>();
+        SendSettingsEventToClass<PositionHandler>();
     }
 
     public void AdjustPositionUp()
@@ -142,7 +142,7 @@ public class SettingsUiManager : MonoBehaviour
         current -= PositionAngleFinetune;
         current = Mathf.Max(PositionAngleMin, Mathf.Min(PositionAngleMax, current));
         PlayerPrefs.SetInt(PositionAnglePrefString, current);
-        this.SendSettingsEventToClass<PositionHandler>();
+        SendSettingsEventToClass<PositionHandler>();
     }
 
     public void AdjustPositionDown()
@@ -151,14 +151,14 @@ public class SettingsUiManager : MonoBehaviour
         current += PositionAngleFinetune;
         current = Mathf.Max(PositionAngleMin, Mathf.Min(PositionAngleMax, current));
         PlayerPrefs.SetInt(PositionAnglePrefString, current);
-        this.SendSettingsEventToClass<PositionHandler>();
+        SendSettingsEventToClass<PositionHandler>();
     }
 
     private void SendSettingsEventToClass<T>() where T : Object
     {
-        foreach (var obj in FindObjectsOfType<T>())
+        foreach (var dependent in FindObjectsOfType<T>())
         {
-            (obj as iSettingsDependency).ReloadPlayerSettings();
+            (dependent as iSettingsDependency).ReloadPlayerSettings();
         }
     }
 
