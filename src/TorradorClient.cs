@@ -61,8 +61,7 @@ public class TorradorClient : MonoBehaviour
 			return;
 		}
 
-		string t = transmissionStatusText + "\n" + networkStatusText;
-		StatusText.text = t;
+		StatusText.text = transmissionStatusText + "\n" + networkStatusText;
 	}
 
 	private void UpdateNetworkStatus(string status)
