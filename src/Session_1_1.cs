@@ -51,10 +51,10 @@ public class Session_1_1_Alpha1
         session.textScript = this.textScript;
         session.ContainsIconPng = this.ContainsIconPng;
         session.IconData = this.IconData;
-        var sessb = new SessionAddendumV1();
-        sessb.textscriptLength = this.textscriptLength;
-        sessb.Audiolength = this.audiolength;
-        return new Session_1_1(session, sessb);
+        var addendum = new SessionAddendumV1();
+        addendum.textscriptLength = this.textscriptLength;
+        addendum.Audiolength = this.audiolength;
+        return new Session_1_1(session, addendum);
     }
 }
 
@@ -65,11 +65,9 @@ class typeconvertor : System.Runtime.Serialization.SerializationBinder
 {
     public override Type BindToType(string assemblyName, string typeName)
     {
-        Type returntype = null;
         if (typeName.Equals("Session"))
         {
-            returntype = typeof(Session_1_1_Alpha1);
-            return returntype;
+            return typeof(Session_1_1_Alpha1);
         }
 
         Debug.Log("typeName : ");
