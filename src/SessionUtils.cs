@@ -8,34 +8,33 @@ public class SessionUtils
 
     public static String getLengthFormatted(float Length)
     {
-        string n = "";
+        string formatted = "";
 
-        TimeSpan t = TimeSpan.FromSeconds(Length);
-        if (t.Days > 0)
+        TimeSpan time = TimeSpan.FromSeconds(Length);
+        if (time.Days > 0)
         {
-            n += ""+t.Days+(t.Days == 1 ? " day" : " days");
+            formatted += ""+time.Days+(time.Days == 1 ? " day" : " days");
         }
-        if (t.Hours > 0)
+        if (time.Hours > 0)
         {
-            if (n.Length > 0) n += ", ";
-            n += ""+t.Hours+(t.Hours == 1 ? " hour" : " hours");
+            if (formatted.Length > 0) formatted += ", ";
+            formatted += ""+time.Hours+(time.Hours == 1 ? " hour" : " hours");
         }
-        if (t.Minutes > 0)
+        if (time.Minutes > 0)
         {
-            if (n.Length > 0) n += ", ";
-            n += ""+t.Minutes+(t.Minutes == 1 ? " minute" : " minutes");
+            if (formatted.Length > 0) formatted += ", ";
+            formatted += ""+time.Minutes+(time.Minutes == 1 ? " minute" : " minutes");
         }
-        if (t.Seconds > 0)
+        if (time.Seconds > 0)
         {
-            if (n.Length > 0) n += ", ";
-            n += "" + t.Seconds + (t.Seconds == 1 ? " second" : " seconds");
+            if (formatted.Length > 0) formatted += ", ";
+            formatted += "" + time.Seconds + (time.Seconds == 1 ? " second" : " seconds");
         }
-        return n;
+        return formatted;
     }
 
-    public static float MeasureTextScript(string ScriptingInput)
+    public static float MeasureTextScript(string input)
     {
-        var input = ScriptingInput;
         if (string.IsNullOrEmpty(input)) { return -1; }
         string[] Lines = Regex.Split(input, "\r\n|\r|\n");
         var script = new List<ScriptLineAlt>();
@@ -53,11 +52,11 @@ public class SessionUtils
 
                 var lasttimestamp = timestamp + duration;
 
-                var a = double.TryParse(parts[0].Trim(), NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo, out timestamp);
-                var b = double.TryParse(parts[1].Trim(), NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo, out duration);
+                var timestampParsed = double.TryParse(parts[0].Trim(), NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo, out timestamp);
+                var durationParsed = double.TryParse(parts[1].Trim(), NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo, out duration);
                 var text = parts[2].TrimStart();
-                if (!a) { return -1; }
-                if (!b) { return -1; }
+                if (!timestampParsed) { return -1; }
+                if (!durationParsed) { return -1; }
                 if (lasttimestamp > timestamp) { return -1; }
                 if (String.IsNullOrEmpty(text)) { return -1; }
             }
