@@ -7,7 +7,7 @@ public class SimpleTextureRotator : MonoBehaviour
     public Vector2 tiling;
     public float speedMultiplier = 1;
 
-    private Vector2 temp;
+    private Vector2 offset;
 
     // Use this for initialization
     void Start()
@@ -18,27 +18,27 @@ public class SimpleTextureRotator : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        temp = GetComponent<Renderer>().material.mainTextureOffset;
+        offset = GetComponent<Renderer>().material.mainTextureOffset;
         Vector2 newRot = rotation*Time.deltaTime*speedMultiplier;
         newRot.Scale(tiling);
-        temp += newRot;
-        if (temp.x > 1f)
+        offset += newRot;
+        if (offset.x > 1f)
         {
-            temp.x--;
+            offset.x--;
         }
-        if (temp.x < -1f)
+        if (offset.x < -1f)
         {
-            temp.x++;
+            offset.x++;
         }
-        if (temp.y > 1)
+        if (offset.y > 1)
         {
-            temp.y--;
+            offset.y--;
         }
-        if (temp.y < -1f)
+        if (offset.y < -1f)
         {
-            temp.y++;
+            offset.y++;
         }
-        GetComponent<Renderer>().material.mainTextureOffset = temp;
+        GetComponent<Renderer>().material.mainTextureOffset = offset;
     }
 
     public void FindNewStartPosition()

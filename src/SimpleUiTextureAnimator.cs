@@ -11,7 +11,7 @@ public class SimpleUiTextureAnimator : MonoBehaviour
 
     public Vector2 rotation;
 
-    private Vector2 temp;
+    private Vector2 offset;
 
     public Vector2 tiling;
 
@@ -22,31 +22,31 @@ public class SimpleUiTextureAnimator : MonoBehaviour
 
     private void Update()
     {
-        temp = GetComponent<Image>().material.mainTextureOffset;
-        Vector2 vector = rotation * Time.deltaTime * speedMultiplier;
+        offset = GetComponent<Image>().material.mainTextureOffset;
+        Vector2 step = rotation * Time.deltaTime * speedMultiplier;
         // Scaling by the tiling keeps the visible scroll speed the same whatever the tiling; with
         // tiling (2,1), speed doubles along x.
-        vector.Scale(tiling);
-        temp += vector;
+        step.Scale(tiling);
+        offset += step;
         // Wrapping by one whole tile keeps the offset within about -1..1 without a visible jump,
         // since the texture repeats every unit.
-        if (temp.x > 1f)
+        if (offset.x > 1f)
         {
-            temp.x -= 1f;
+            offset.x -= 1f;
         }
-        if (temp.x < -1f)
+        if (offset.x < -1f)
         {
-            temp.x += 1f;
+            offset.x += 1f;
         }
-        if (temp.y > 1f)
+        if (offset.y > 1f)
         {
-            temp.y -= 1f;
+            offset.y -= 1f;
         }
-        if (temp.y < -1f)
+        if (offset.y < -1f)
         {
-            temp.y += 1f;
+            offset.y += 1f;
         }
-        GetComponent<Image>().material.mainTextureOffset = temp;
+        GetComponent<Image>().material.mainTextureOffset = offset;
     }
 
     public void FindNewStartPosition()
