@@ -20,17 +20,17 @@ public class SimpleWaterHeightAnimator : MonoBehaviour
 
     private void Start()
     {
-        StartY = base.transform.localPosition.y;
+        StartY = transform.localPosition.y;
         currentHeight = StartY;
         DOTween.Init();
         DOTween.defaultEaseType = Ease.InOutSine;
         // The first leg takes only half of WaveTime because it goes from the centre to the lower
         // peak, half the full swing.
-        float number = StartY - HeightVariance / 2f;
+        float lowerPeak = StartY - HeightVariance / 2f;
         waveTween = DOTween.To(() => currentHeight, delegate(float x)
         {
             currentHeight = x;
-        }, number, WaveTime / 2f).OnComplete(OnOscillationPeak);
+        }, lowerPeak, WaveTime / 2f).OnComplete(OnOscillationPeak);
     }
 
     /// <summary>
@@ -39,21 +39,21 @@ public class SimpleWaterHeightAnimator : MonoBehaviour
     /// </summary>
     private void OnOscillationPeak()
     {
-        float num;
+        float nextPeak;
         // Comparing with StartY picks the peak on the other side; with StartY 0 and variance 2, a
         // value of -1 turns toward +1.
         if (currentHeight > StartY)
         {
-            num = StartY - HeightVariance / 2f;
+            nextPeak = StartY - HeightVariance / 2f;
         }
         else
         {
-            num = StartY + HeightVariance / 2f;
+            nextPeak = StartY + HeightVariance / 2f;
         }
         waveTween = DOTween.To(() => currentHeight, delegate(float x)
         {
             currentHeight = x;
-        }, num, WaveTime).OnComplete(OnOscillationPeak);
+        }, nextPeak, WaveTime).OnComplete(OnOscillationPeak);
     }
 
     /// <summary>
@@ -70,8 +70,8 @@ public class SimpleWaterHeightAnimator : MonoBehaviour
     /// </summary>
     private void Update()
     {
-        Vector3 localPosition = base.transform.localPosition;
+        Vector3 localPosition = transform.localPosition;
         localPosition = new Vector3(localPosition.x, currentHeight, localPosition.z);
-        base.transform.localPosition = localPosition;
+        transform.localPosition = localPosition;
     }
 }
