@@ -95,9 +95,9 @@ public class SessionFileBrowseManager : MonoBehaviour
         }
 
         _importableFiles = new List<ImportableFile>();
-        foreach (var e in list)
+        foreach (var entry in list)
         {
-            var path = e as string;
+            var path = entry as string;
             var name = Path.GetFileNameWithoutExtension(path);
             var alreadyOpened = false;
             
@@ -113,11 +113,11 @@ public class SessionFileBrowseManager : MonoBehaviour
                     }
             }
 
-            var f = new ImportableFile();
-            f.path = path;
-            f.name = name;
-            f.existsInLibrary = alreadyOpened;
-            _importableFiles.Add(f);
+            var importableFile = new ImportableFile();
+            importableFile.path = path;
+            importableFile.name = name;
+            importableFile.existsInLibrary = alreadyOpened;
+            _importableFiles.Add(importableFile);
         }
     }
 
@@ -139,13 +139,13 @@ public class SessionFileBrowseManager : MonoBehaviour
         return theList;
     }
 
-    private void CallbackYes(string s)
+    private void CallbackYes(string path)
     {
-        Debug.Log("Open clicked: " + s);
+        Debug.Log("Open clicked: " + path);
         OpenResultStatus.gameObject.SetActive(true);
-        UpdateStatus("Opening " + s);
+        UpdateStatus("Opening " + path);
 
-        var result = TorradorFileHandler.UnzipTemporaryFile(s);
+        var result = TorradorFileHandler.UnzipTemporaryFile(path);
 
         if (result)
         {
