@@ -94,9 +94,9 @@ public class TorradorSceneManager : MonoBehaviour
             LoadNextScene();
         }
 
-        TorradorVrManager _vrmanager = FindObjectOfType<TorradorVrManager>();
-        _vrmanager.ShowControllers(false);
-        _vrmanager.resetQuality();
+        TorradorVrManager vrManager = FindObjectOfType<TorradorVrManager>();
+        vrManager.ShowControllers(false);
+        vrManager.resetQuality();
     }
 
     public void AddDecorativeScene(string scenerySceneName)
