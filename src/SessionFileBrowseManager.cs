@@ -45,7 +45,7 @@ public class SessionFileBrowseManager : MonoBehaviour
         OpenResultStatus.gameObject.SetActive(false);
         NoPermissionText.gameObject.SetActive(false);
         SetStartingDirectory();
-        this.ScanFiles();
+        ScanFiles();
         StartCoroutine(ListFiles());
     }
 
@@ -53,7 +53,7 @@ public class SessionFileBrowseManager : MonoBehaviour
     {
         // A listing still adding buttons would add them after the new list's clear.
         StopAllCoroutines();
-        this.ScanFiles();
+        ScanFiles();
         StartCoroutine(ListFiles());
     }
 
@@ -95,29 +95,29 @@ public class SessionFileBrowseManager : MonoBehaviour
         }
 
         _importableFiles = new List<ImportableFile>();
-        foreach (var e in list)
+        foreach (var entry in list)
         {
-            var path = e as string;
+            var path = entry as string;
             var name = Path.GetFileNameWithoutExtension(path);
             var alreadyOpened = false;
             
             if(existingCoreFiles != null)
             {
-                    foreach (var c in existingCoreFiles)
+                    foreach (var coreFile in existingCoreFiles)
                     {
-                        var con = Path.GetFileNameWithoutExtension(c);
-                        if (name.Equals(con, StringComparison.InvariantCultureIgnoreCase))
+                        var coreName = Path.GetFileNameWithoutExtension(coreFile);
+                        if (name.Equals(coreName, StringComparison.InvariantCultureIgnoreCase))
                         {
                             alreadyOpened = true;
                         }
                     }
             }
 
-            var f = new ImportableFile();
-            f.path = path;
-            f.name = name;
-            f.existsInLibrary = alreadyOpened;
-            _importableFiles.Add(f);
+            var importableFile = new ImportableFile();
+            importableFile.path = path;
+            importableFile.name = name;
+            importableFile.existsInLibrary = alreadyOpened;
+            _importableFiles.Add(importableFile);
         }
     }
 
@@ -139,13 +139,13 @@ public class SessionFileBrowseManager : MonoBehaviour
         return theList;
     }
 
-    private void CallbackYes(string s)
+    private void CallbackYes(string path)
     {
-        Debug.Log("Open clicked: " + s);
+        Debug.Log("Open clicked: " + path);
         OpenResultStatus.gameObject.SetActive(true);
-        UpdateStatus("Opening " + s);
+        UpdateStatus("Opening " + path);
 
-        var result = TorradorFileHandler.UnzipTemporaryFile(s);
+        var result = TorradorFileHandler.UnzipTemporaryFile(path);
 
         if (result)
         {
@@ -157,9 +157,9 @@ public class SessionFileBrowseManager : MonoBehaviour
         }
     }
 
-    private void UpdateStatus(string p0)
+    private void UpdateStatus(string status)
     {
-        OpenResultStatus.text = "Status: " + p0;
+        OpenResultStatus.text = "Status: " + status;
     }
 
     private void SetStartingDirectory()
