@@ -2,7 +2,6 @@ using Ez.Binding;
 using Ez.Binding.Vars;
 using OldSessionmaker;
 using TMPro;
-using TorradorSessionmaker;
 using TorradorSessionMaker;
 using UIWidgets;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using TorradorSessionmaker;
+using TorradorSessionMaker;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-using TorradorSessionmaker;
+using TorradorSessionMaker;
 using static Session;
 using System;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using TorradorSessionmaker;
 using TMPro;
 using UnityEngine;
 

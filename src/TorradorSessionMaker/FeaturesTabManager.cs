@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace TorradorSessionmaker {
+namespace TorradorSessionMaker {
     /// <summary>
     /// Shows the root of one feature tab of the session maker and hides the others.
     /// </summary>

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using TorradorSessionmaker;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -13,7 +12,7 @@ namespace TorradorSessionMaker {
         [SerializeField] Text titleText;
         [SerializeField] GameObject SummaryRoot;
         [SerializeField] GameObject featuresRoot;
-        [SerializeField] TorradorSessionmaker.FeaturesTabManager featuresTabManager;
+        [SerializeField] FeaturesTabManager featuresTabManager;
         [SerializeField] Text transmissionStatusText;
         [SerializeField] OldSessionmaker.TORRADORServer torradorServer;
         private MainViewModel mainViewModel;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TorradorSessionmaker;
 using UIWidgets;
 using UnityEngine;
 using UnityEngine.UI;

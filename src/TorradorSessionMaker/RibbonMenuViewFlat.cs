@@ -1,8 +1,7 @@
-using TorradorSessionMaker;
 using UnityEngine;
 using UnityEngine.UI;
 
-namespace TorradorSessionmaker
+namespace TorradorSessionMaker
 {
     /// <summary>
     /// This script handles the ribbon menu.

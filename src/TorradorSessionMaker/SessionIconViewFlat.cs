@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TorradorSessionmaker;
 using UnityEngine;
 
 namespace TorradorSessionMaker
