@@ -414,18 +414,17 @@ namespace TorradorSessionMaker {
             if (subliminalPictures == null) {
                 throw new ArgumentNullException("SessionFileHandler.GetSublimPictures()");
             }
-            foreach (string c in subliminalPictures)
+            foreach (string picturePath in subliminalPictures)
             {
-                Sprite sr = LoadSprite(File.ReadAllBytes(c), Path.GetFileName(c));
+                Sprite sr = LoadSprite(File.ReadAllBytes(picturePath), Path.GetFileName(picturePath));
                 _sessionSubliminalPictures.Add(sr);
             }
         }
 
 
-        private static Sprite LoadSprite(byte[] iconData, string fileName) {
-            byte[] fileData = iconData;
+        private static Sprite LoadSprite(byte[] imageData, string fileName) {
             Texture2D tex = new Texture2D(2, 2);
-            tex.LoadImage(fileData);
+            tex.LoadImage(imageData);
             Sprite sr = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.zero);
             sr.name = fileName;
             return sr;
