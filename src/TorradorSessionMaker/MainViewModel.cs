@@ -38,7 +38,7 @@ namespace TorradorSessionMaker {
 
         public void Init(IMainView mainViewFlat) {
             EventBus.Instance.Register(this);
-            this.mainView = mainViewFlat;
+            mainView = mainViewFlat;
             // For example "Product (v1.2)", built from the application's product name and version.
             Title = Application.productName + " (v" + Application.version + ")";
         }

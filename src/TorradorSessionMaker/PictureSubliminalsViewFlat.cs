@@ -48,21 +48,21 @@ namespace TorradorSessionMaker
 
         public void OnListItemSelected(int index)
         {
-            this.selectedIndex = index;
+            selectedIndex = index;
             // The list rows are assumed to be in the same order as the view model's spriteList, so
             // an index picks the same sprite in both.
-            this.previewImage.sprite = viewModel.spriteList[index];
-            this.previewImage.preserveAspect = true;
-            this.previewImage.color = Color.white;
-            this.removeButton.interactable = true;
+            previewImage.sprite = viewModel.spriteList[index];
+            previewImage.preserveAspect = true;
+            previewImage.color = Color.white;
+            removeButton.interactable = true;
         }
 
         public void OnListItemDeselected()
         {
-            this.previewImage.sprite = null;
+            previewImage.sprite = null;
             // Clear hides the empty preview rather than showing a white box.
-            this.previewImage.color = Color.clear;
-            this.removeButton.interactable = false;
+            previewImage.color = Color.clear;
+            removeButton.interactable = false;
             selectedIndex = -1;
         }
 
