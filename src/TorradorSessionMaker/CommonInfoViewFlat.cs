@@ -52,7 +52,7 @@ namespace TorradorSessionMaker
 
         private void OnDescriptionInputChange()
         {
-            commonInfoViewModel.SetDexcription(InputDescription.text);
+            commonInfoViewModel.SetDescription(InputDescription.text);
         }
 
         private void OnNameInputChange()

@@ -73,7 +73,7 @@ namespace TorradorSessionMaker {
             CurrentSessionModel.Title = _name;
         }
 
-        public void SetDexcription(string inputDescriptionText)
+        public void SetDescription(string inputDescriptionText)
         {
             _description = inputDescriptionText;
             CurrentSessionModel.Description = _description;

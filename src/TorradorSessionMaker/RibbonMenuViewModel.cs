@@ -15,7 +15,7 @@ namespace TorradorSessionMaker {
         private bool _saveSessionEnabled;
         private bool _saveAsEnabled;
         private bool _transferWirelessEnabled;
-        private bool _finalizrSessionEnabled;
+        private bool _finalizeSessionEnabled;
 
         private bool NewSessionEnabled {
             get {
@@ -77,12 +77,12 @@ namespace TorradorSessionMaker {
             }
         }
 
-        private bool FinalizrSessionEnabled {
+        private bool FinalizeSessionEnabled {
             get {
-                return _finalizrSessionEnabled;
+                return _finalizeSessionEnabled;
             }
             set {
-                _finalizrSessionEnabled = value;
+                _finalizeSessionEnabled = value;
                 if (ribbonMenuView != null) {
                     ribbonMenuView.SetFinalizeSessionEnabled(value);
                 }
@@ -100,7 +100,7 @@ namespace TorradorSessionMaker {
             SaveSessionEnabled = false;
             SaveAsEnabled = false;
             TransferWirelessEnabled = true;
-            FinalizrSessionEnabled = false;
+            FinalizeSessionEnabled = false;
             EventBus.Instance.Register(this);
         }
 
@@ -111,7 +111,7 @@ namespace TorradorSessionMaker {
             SaveSessionEnabled = false;
             SaveAsEnabled = true;
             TransferWirelessEnabled = true;
-            FinalizrSessionEnabled = true;
+            FinalizeSessionEnabled = true;
         }
 
         /// <summary>
