@@ -136,8 +136,8 @@ public class TextScriptViewModel : MonoBehaviour
                 continue;
             }
 
-            string[] p = lines[i].Split('|');
-            if (p.Length != 3)
+            string[] parts = lines[i].Split('|');
+            if (parts.Length != 3)
             {
                 SetError("Error in Line " + (i + 1) + ", invalid format");
                 return;
@@ -149,11 +149,11 @@ public class TextScriptViewModel : MonoBehaviour
 
             // Invariant culture with only a decimal point allowed: "1.5" parses, while "1,5",
             // signs and exponents fail.
-            bool parsedStart = double.TryParse(p[0].Trim(), NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo,
+            bool parsedStart = double.TryParse(parts[0].Trim(), NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo,
                 out startTime);
-            bool parsedStay = double.TryParse(p[1].Trim(), NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo,
+            bool parsedStay = double.TryParse(parts[1].Trim(), NumberStyles.AllowDecimalPoint, NumberFormatInfo.InvariantInfo,
                 out stayTime);
-            var content = p[2].TrimStart();
+            var content = parts[2].TrimStart();
 
             if (!parsedStart)
             {
